@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace SoltaVio
+{
+	public class AIController : MecanimController
+	{
+	}
+}
