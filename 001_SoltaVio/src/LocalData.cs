@@ -381,6 +381,6 @@ public static class LocalData
 		}
 	}
 
-	static public string URL { get { return "http://coupon-server.example:52321/project/index.php/"; } }
+	static public string URL { get { return Environment.GetEnvironmentVariable("COUPON_SERVER_URL") ?? "http://coupon-server.example:52321/project/index.php/"; } }
 
 }

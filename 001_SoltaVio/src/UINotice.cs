@@ -142,8 +142,8 @@ public class UINotice : MonoBehaviour
         {
             LocalData.SetUserInfo(() =>
             {
-                FB.API("me?/field=gender", HttpMethod.GET, GetUserGender);
-                FB.API("me?/field=age_range", HttpMethod.GET, GetUserAge);
+                FB.API("/me?fields=gender", HttpMethod.GET, GetUserGender);
+                FB.API("/me?fields=age_range", HttpMethod.GET, GetUserAge);
                 LocalData.SetAdditionalInfo(null);
                 // The scene changes right after the Graph requests are sent, without waiting for
                 // their replies.

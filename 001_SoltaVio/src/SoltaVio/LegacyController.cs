@@ -29,6 +29,13 @@ namespace SoltaVio
 		/// </summary>
 		protected Dictionary<string, Config> _dic = new Dictionary<string, Config>();
 		protected AnimationState _state;
+		protected Config _playing;
+
+		/// <summary>
+		/// The playing clip's speed; 1 while nothing plays, and a value set then is dropped.
+		/// </summary>
+		public override float AnimSpeed { get { return _state != null ? _state.speed : 1.0f; } set { if (_state != null) { _state.speed = value; } } }
+
 		protected override void Awake()
 		{
 			base.Awake();
@@ -80,6 +87,7 @@ namespace SoltaVio
 								_activeAnimState[0].Begin();
 							}
 							_state = _animation[cfg.clipName];
+							_playing = cfg;
 						}
 					}
 				}
@@ -96,8 +104,18 @@ namespace SoltaVio
 		protected abstract void OnUpdate();
 		protected override void FixedUpdate()
 		{
+			// Feeds the one layer from the playing clip, as MecanimController does from its Animator.
+			// An ended state left in the slot (a clip with no AnimState) is not fed.
+			if (_state != null && _activeAnimState[0] != null && _activeAnimState[0].Active)
+			{
+				_activeAnimState[0].Update(_state.normalizedTime, _playing.loop);
+			}
 			OnUpdate();
 		}
+
+		// Legacy animation has one layer: its weight is the playing clip's.
+		protected override void SetLayerWeight(int layer, float weight) { if (_state != null) { _state.weight = weight; } }
+		protected override float GetLayerWeight(int layer) { return _state != null ? _state.weight : 0.0f; }
 		#endregion
 	}
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using SoltaVio;
-using UnityEngine.Experimental.Director;
 
 namespace SoltaVio
 {

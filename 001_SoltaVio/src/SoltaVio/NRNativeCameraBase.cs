@@ -8,13 +8,6 @@ namespace SoltaVio
         void SetState(string stateName, bool force = false);
     }
 
-    public interface IScene
-    {
-        string Name { get; }
-
-        object UserData { get; }
-    }
-
     public struct SphereCoord
     {
         public float dist;

@@ -40,6 +40,7 @@ namespace SoltaVio
         public virtual void Begin() { OnBegin(); }
         public virtual void End() { OnEnd(); }
         public virtual void Update(float time) { OnUpdate(time); }
+        public virtual void Message(string msg, object[] obj) { OnMessage(msg, obj); }
         public virtual void InputAxis(float x, float y) { }
 
         protected virtual void OnInit() { }

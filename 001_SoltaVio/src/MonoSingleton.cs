@@ -1,0 +1,26 @@
+using UnityEngine;
+
+/// <summary>
+/// The scene's one T: the loaded instance when there is one, else a new GameObject carrying a T.
+/// A destroyed instance is looked up again.
+/// </summary>
+public class MonoSingleton<T> : MonoBehaviour where T : MonoBehaviour
+{
+	private static T _instance;
+
+	public static T instance
+	{
+		get
+		{
+			if (_instance == null)
+			{
+				_instance = FindObjectOfType<T>();
+				if (_instance == null)
+				{
+					_instance = new GameObject(typeof(T).Name).AddComponent<T>();
+				}
+			}
+			return _instance;
+		}
+	}
+}
