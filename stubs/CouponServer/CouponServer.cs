@@ -190,7 +190,7 @@ public class CouponServer
 		return new XElement("coupon_info", CouponData(coupon));
 	}
 
-	// Only the coupons not yet used; none gives one row whose simple_name is 0 ("no coupons").
+	// The user's coupons; none gives one row whose simple_name is 0 ("no coupons").
 	XElement GetCouponList(NameValueCollection form)
 	{
 		User user = FindUser(form);
@@ -199,11 +199,10 @@ public class CouponServer
 		XElement list = new XElement("coupon_data_list");
 		int count = 0;
 		foreach (Coupon coupon in user.Coupons)
-			if (!coupon.Used)
-			{
-				list.Add(CouponData(coupon));
-				count++;
-			}
+		{
+			list.Add(CouponData(coupon));
+			count++;
+		}
 		if (count == 0)
 			list.Add(new XElement("coupon_data", new XElement("simple_name", "0")));
 		return new XElement("coupon_info", new XElement("coupon_count", count), list);

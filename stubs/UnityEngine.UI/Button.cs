@@ -11,6 +11,6 @@ namespace UnityEngine.UI
 		public class ButtonClickedEvent : UnityEvent { }
 
 		[SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-		public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
+		public ButtonClickedEvent onClick { get { return m_OnClick; } }
 	}
 }

@@ -13,7 +13,7 @@ namespace UnityEngine.UI
 		[SerializeField] float m_Value;
 		[SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
-		public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+		public SliderEvent onValueChanged { get { return m_OnValueChanged; } }
 
 		public float value
 		{

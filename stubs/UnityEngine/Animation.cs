@@ -16,20 +16,18 @@ namespace UnityEngine
 
 	public class AnimationState
 	{
-		internal AnimationState(string name, AnimationClip clip)
+		readonly AnimationClip _clip;
+		internal AnimationState(AnimationClip clip)
 		{
-			this.name = name;
-			this.clip = clip;
+			_clip = clip;
 			wrapMode = clip.wrapMode;
 		}
-		public string name { get; private set; }
-		public AnimationClip clip { get; private set; }
 		public bool enabled { get; set; }
 		public float time { get; set; }
 		public float speed { get; set; } = 1f;
 		public float weight { get; set; } = 1f;
 		public WrapMode wrapMode { get; set; }
-		public float length { get { return clip.length; } }
+		public float length { get { return _clip.length; } }
 		public float normalizedTime
 		{
 			get { return length > 0 ? time / length : 1f; }
@@ -76,7 +74,7 @@ namespace UnityEngine
 			AnimationClip c = GetClip(name);
 			if (c == null && m_Clip != null && m_Clip.name == name) c = m_Clip;
 			if (c == null) return null;
-			return _states[name] = new AnimationState(name, c);
+			return _states[name] = new AnimationState(c);
 		}
 
 		public bool Play()

@@ -407,7 +407,7 @@ namespace UnityEngine
 			var list = new List<FieldInfo>();
 			for (Type t = type; t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
 				list.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-					.Where(f => !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && Serializable(f.FieldType)));
+					.Where(f => !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && Serializable(f.FieldType)));
 			return _fields[type] = list.ToArray();
 		}
 
@@ -655,6 +655,7 @@ namespace UnityEngine
 			Input.Reset();
 			PlayerPrefs.Load();
 			QuitRequested = false;
+			Platform = RuntimePlatform.LinuxPlayer;
 			Output = null;
 		}
 

@@ -131,7 +131,7 @@ namespace SoltaVio
 
             for ( int i = _animEvents.Count , j = 0 ; j < i ; j++ )
             {
-                _animEvents[ j ].Update( time );
+                _animEvents[ j ].Update( normalizedTime );
             }
             OnUpdate( time );
         }

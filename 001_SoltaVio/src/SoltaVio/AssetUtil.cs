@@ -138,6 +138,7 @@ namespace SoltaVio
             private bool stopped;
 
             private bool running;
+            private int generation;
 
             public bool IsRunning
             {
@@ -168,7 +169,7 @@ namespace SoltaVio
                     // wrapper is started.
                     if (IsRunning == false)
                     {
-                        process.StartCoroutine(CallWrapper());
+                        process.StartCoroutine(CallWrapper(++generation));
                         running = true;
                     }
                 }
@@ -180,13 +181,15 @@ namespace SoltaVio
                 running = false;
             }
 
-            IEnumerator CallWrapper()
+            IEnumerator CallWrapper(int id)
             {
                 // The wrapper waits one frame before the first step and reads the enumerator only
                 // then.
                 yield return null;
                 IEnumerator e = coroutine;
-                while (running)
+                // A wrapper left behind by Stop and a new Start ends here, so it neither runs
+                // beside the new one nor stops it.
+                while (running && id == generation)
                 {
                     // While paused it yields every frame without advancing the inner enumerator.
                     if (paused)
