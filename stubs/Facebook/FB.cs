@@ -97,26 +97,30 @@ namespace Facebook.Unity
 			LogIn(permissions, callback);
 		}
 
+		// The dialog answers on a later frame, as the SDK's does.
 		static void LogIn(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
 		{
-			var result = new Result { ResultDictionary = new Dictionary<string, object>() };
-			if (CancelNextDialog)
+			EngineHost.Post(() =>
 			{
-				CancelNextDialog = false;
-				result.Cancelled = true;
-				result.ResultDictionary["cancelled"] = true;
-			}
-			else
-			{
-				var granted = IsLoggedIn ? AccessToken.CurrentAccessToken.Permissions.ToList() : new List<string>();
-				granted.AddRange((permissions ?? new string[0]).Except(granted));
-				AccessToken.Set(TestUserId, granted);
-				result.ResultDictionary["user_id"] = TestUserId;
-				result.ResultDictionary["permissions"] = string.Join(",", granted);
-			}
-			Debug.Log("FB login " + (result.Cancelled ? "cancelled" : "granted " + result.ResultDictionary["permissions"]));
-			if (callback != null)
-				callback(result);
+				var result = new Result { ResultDictionary = new Dictionary<string, object>() };
+				if (CancelNextDialog)
+				{
+					CancelNextDialog = false;
+					result.Cancelled = true;
+					result.ResultDictionary["cancelled"] = true;
+				}
+				else
+				{
+					var granted = IsLoggedIn ? AccessToken.CurrentAccessToken.Permissions.ToList() : new List<string>();
+					granted.AddRange((permissions ?? new string[0]).Except(granted));
+					AccessToken.Set(TestUserId, granted);
+					result.ResultDictionary["user_id"] = TestUserId;
+					result.ResultDictionary["permissions"] = string.Join(",", granted);
+				}
+				Debug.Log("FB login " + (result.Cancelled ? "cancelled" : "granted " + result.ResultDictionary["permissions"]));
+				if (callback != null)
+					callback(result);
+			});
 		}
 
 		/// <summary>Answers "/ID/picture" with a placeholder texture and "/me?fields=a,b" field by field.</summary>

@@ -619,6 +619,8 @@ namespace UnityEngine
 		public static bool QuitRequested { get; internal set; }
 		public static RuntimePlatform Platform { get; set; } = RuntimePlatform.LinuxPlayer;
 		public static string PrefsFile { get; set; } = Environment.GetEnvironmentVariable("SOLTAVIO_PREFS");
+		/// <summary>WWW requests not yet answered.</summary>
+		public static int RequestsInFlight { get { return System.Threading.Volatile.Read(ref WWW._inFlight); } }
 
 		internal static void Write(string line)
 		{

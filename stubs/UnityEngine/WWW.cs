@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -17,6 +18,7 @@ namespace UnityEngine
 	public class WWW : CustomYieldInstruction
 	{
 		static readonly HttpClient _client = new HttpClient();
+		internal static int _inFlight;
 		volatile bool _isDone;
 		string _error;
 		byte[] _bytes = new byte[0];
@@ -29,6 +31,7 @@ namespace UnityEngine
 
 		void Start(Func<Task<HttpResponseMessage>> send)
 		{
+			Interlocked.Increment(ref _inFlight);
 			Task.Run(async () =>
 			{
 				try
@@ -44,6 +47,7 @@ namespace UnityEngine
 					_error = e.Message;
 				}
 				_isDone = true;
+				Interlocked.Decrement(ref _inFlight);
 			});
 		}
 

@@ -1,0 +1,158 @@
+using System.Collections.Generic;
+using SoltaVio;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	// A controller whose states are nested classes, as in the game.
+	public class TestController : Controller
+	{
+		public bool awoken;
+		protected override void OnAwake() { awoken = true; }
+
+		public class Log : TState<TestController>
+		{
+			public int begins, ends;
+			public float time;
+			public List<string> messages = new List<string>();
+			public object[] lastArgs;
+			protected override void OnBegin() { begins++; }
+			protected override void OnEnd() { ends++; }
+			protected override void OnUpdate(float t) { time += t; }
+			protected override void OnMessage(string msg, object[] obj) { messages.Add(msg); lastArgs = obj; }
+		}
+
+		[State(typeof(TestController), "a")]
+		public class A : Log { }
+
+		[State(typeof(TestController), "b")]
+		public class B : Log { }
+	}
+
+	public class OtherController : Controller
+	{
+		[State(typeof(OtherController), "a")]
+		public class OtherA : TState<OtherController> { }
+	}
+
+	// A legacy animation controller: its AnimState classes go through AddAnimState.
+	public class TestAnimController : LegacyController
+	{
+		protected override void OnUpdate() { }
+		public AnimState Anim(string name)
+		{
+			AnimState s;
+			_animStates.TryGetValue(Animator.StringToHash(name), out s);
+			return s;
+		}
+
+		[AnimState(typeof(TestAnimController), "Idle")]
+		public class Idle : TAnimState<TestAnimController> { }
+
+		[State(typeof(TestAnimController), "walk")]
+		public class Walk : TState<TestAnimController> { }
+	}
+
+	public class ControllerTests
+	{
+		static TestController Make()
+		{
+			EngineHost.Reset();
+			return new GameObject("ctrl").AddComponent<TestController>();
+		}
+
+		[Fact]
+		public void AwakeRegistersTheOwnersStatesThenCallsOnAwake()
+		{
+			TestController c = Make();
+			Assert.True(c.awoken);
+			Assert.Null(c.GetActiveState());
+
+			c.SetState("a");
+			Assert.IsType<TestController.A>(c.GetActiveState());
+			Assert.Equal("a", c.GetActiveState().Name);
+			c.SetState("b");
+			Assert.IsType<TestController.B>(c.GetActiveState());
+
+			// Unknown names change nothing.
+			c.SetState("nope");
+			Assert.IsType<TestController.B>(c.GetActiveState());
+
+			// Each controller gets only the states that name its type.
+			OtherController o = new GameObject("other").AddComponent<OtherController>();
+			o.SetState("b");
+			Assert.Null(o.GetActiveState());
+			o.SetState("a");
+			Assert.IsType<OtherController.OtherA>(o.GetActiveState());
+		}
+
+		[Fact]
+		public void AnimStateAttributeGoesToTheAnimStates()
+		{
+			EngineHost.Reset();
+			TestAnimController c = new GameObject("anim").AddComponent<TestAnimController>();
+
+			Assert.IsType<TestAnimController.Idle>(c.Anim("Idle"));
+			c.SetState("walk");
+			Assert.IsType<TestAnimController.Walk>(c.GetActiveState());
+			// Anim states are not plain states.
+			c.SetState("Idle");
+			Assert.IsType<TestAnimController.Walk>(c.GetActiveState());
+		}
+
+		[Fact]
+		public void SetStateRestartsTheSameStateOnlyWithForce()
+		{
+			TestController c = Make();
+			c.SetState("a");
+			TestController.A a = (TestController.A)c.GetActiveState();
+
+			c.SetState("a");
+			Assert.Equal(1, a.begins);
+			Assert.Equal(0, a.ends);
+
+			c.SetState("a", true);
+			Assert.Equal(2, a.begins);
+			Assert.Equal(1, a.ends);
+
+			c.SetState("b");
+			TestController.B b = (TestController.B)c.GetActiveState();
+			Assert.Equal(2, a.ends);
+			Assert.Equal(1, b.begins);
+		}
+
+		[Fact]
+		public void MessageReachesOnlyTheActiveState()
+		{
+			TestController c = Make();
+			c.Message("early");
+			c.SetState("a");
+			TestController.A a = (TestController.A)c.GetActiveState();
+			c.Message("Hit", 3, "x");
+			c.SetState("b");
+			c.Message("later");
+
+			Assert.Equal(new[] { "Hit" }, a.messages);
+			Assert.Equal(new object[] { 3, "x" }, a.lastArgs);
+			Assert.Equal(new[] { "later" }, ((TestController.B)c.GetActiveState()).messages);
+		}
+
+		[Fact]
+		public void TheActiveStateIsUpdatedEachFrame()
+		{
+			TestController c = Make();
+			c.SetState("a");
+			TestController.A a = (TestController.A)c.GetActiveState();
+
+			EngineHost.Frame(0.25f);
+			EngineHost.Frame(0.5f);
+			Assert.Equal(0.75f, a.time, 3);
+
+			c.SetState("b");
+			EngineHost.Frame(0.25f);
+			Assert.Equal(0.75f, a.time, 3);
+			Assert.Equal(0.25f, ((TestController.B)c.GetActiveState()).time, 3);
+		}
+	}
+}
