@@ -356,17 +356,15 @@ public class UIInfo : SceneWithMonoBehaviour<UIInfo>
         Debug.Log("Min : " + min);
 
         string age;
-        // max and min start as string.Empty, so the first branch is taken whenever "max" is
-        // missing.
-        if( max == string.Empty && min != null)
+        if( max == string.Empty && min != string.Empty)
         {
             age = "Over " + min;
         }
-        else if( max != null && min != null)
+        else if( max != string.Empty && min != string.Empty)
         {
             age = min +" - " +max;
         }
-        else if( max != null && min == string.Empty)
+        else if( max != string.Empty && min == string.Empty)
         {
             age = "Under " + max;
         }

@@ -88,9 +88,8 @@ public class UILauncher : SceneWithMonoBehaviour<UILauncher>
         }
         else if(CheckNotice())
         {
-            // Called with isBtn = true, so _noticeIndex moves past notice 0 before the first popup
-            // is searched for.
-            OnNoticeBackBtn();
+            // Called with isBtn = false, so the notice search starts at notice 0.
+            OnNoticeBackBtn(false);
         }  
 
     }
@@ -357,15 +356,15 @@ public class UILauncher : SceneWithMonoBehaviour<UILauncher>
         }
 
         string age;
-        if( max == string.Empty && min != null)
+        if( max == string.Empty && min != string.Empty)
         {
             age = "Over " + min;
         }
-        else if( max != null && min != null)
+        else if( max != string.Empty && min != string.Empty)
         {
             age = min +" - " +max;
         }
-        else if( max != null && min == string.Empty)
+        else if( max != string.Empty && min == string.Empty)
         {
             age = "Under " + max;
         }

@@ -246,15 +246,15 @@ public class UINotice : MonoBehaviour
         Debug.Log("Max : " + max);
         Debug.Log("Min : " + min);
 
-        if (max == string.Empty && min != null)
+        if (max == string.Empty && min != string.Empty)
         {
             age = "Over " + min;
         }
-        else if (max != null && min != null)
+        else if (max != string.Empty && min != string.Empty)
         {
             age = min + " - " + max;
         }
-        else if (max != null && min == string.Empty)
+        else if (max != string.Empty && min == string.Empty)
         {
             age = "Under " + max;
         }

@@ -88,7 +88,11 @@ public class CouponServer
 			catch (Exception) { return; }	// the listener was closed
 
 			try { Handle(context); }
-			catch (Exception e) { Console.Error.WriteLine(e); context.Response.StatusCode = 500; context.Response.Close(); }
+			catch (Exception e)
+			{
+				try { context.Response.StatusCode = 500; context.Response.Close(); Console.Error.WriteLine(e); }
+				catch (Exception) { }	// the listener was closed while answering: GetContext ends the loop
+			}
 		}
 	}
 
