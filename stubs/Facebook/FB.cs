@@ -12,7 +12,7 @@ namespace Facebook.Unity
 	public delegate void HideUnityDelegate(bool isUnityShown);
 	public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-	public enum HttpMethod { GET, POST, DELETE }
+	public enum HttpMethod { GET }
 
 	public interface IResult
 	{
@@ -31,7 +31,7 @@ namespace Facebook.Unity
 
 	class Result : ILoginResult, IGraphResult
 	{
-		public string Error { get; set; }
+		public string Error { get; }
 		public bool Cancelled { get; set; }
 		public IDictionary<string, object> ResultDictionary { get; set; }
 		public string RawResult { get { return JsonSerializer.Serialize(ResultDictionary); } }

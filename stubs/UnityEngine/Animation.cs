@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 
 	// The host makes clips: new AnimationClip { name = "Idle", length = 1f, wrapMode = WrapMode.Loop }.
 	public class AnimationClip : Object
@@ -31,7 +31,6 @@ namespace UnityEngine
 		public float normalizedTime
 		{
 			get { return length > 0 ? time / length : 1f; }
-			set { time = value * length; }
 		}
 	}
 
@@ -93,11 +92,6 @@ namespace UnityEngine
 				if (o != s) { o.enabled = false; o.time = 0; }
 			s.enabled = true;
 			return true;
-		}
-
-		public void Stop()
-		{
-			foreach (AnimationState s in _states.Values) { s.enabled = false; s.time = 0; }
 		}
 
 		public bool IsPlaying(string name)

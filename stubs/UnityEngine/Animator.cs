@@ -44,7 +44,6 @@ namespace UnityEngine
 	{
 		public int shortNameHash { get; internal set; }
 		public float normalizedTime { get; internal set; }
-		public float length { get; internal set; }
 		public bool loop { get; internal set; }
 	}
 
@@ -131,7 +130,6 @@ namespace UnityEngine
 			{
 				shortNameHash = StringToHash(l.state.name),
 				normalizedTime = l.state.length > 0 ? l.time / l.state.length : 0f,
-				length = l.state.length,
 				loop = l.state.loop
 			};
 		}

@@ -35,7 +35,6 @@ namespace UnityEngine
 	{
 		readonly byte[] _bytes;
 		public TextAsset(string text) { _bytes = Encoding.UTF8.GetBytes(text); }
-		public string text { get { return Encoding.UTF8.GetString(_bytes); } }
 		public byte[] bytes { get { return _bytes; } }
 	}
 

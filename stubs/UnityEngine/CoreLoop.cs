@@ -30,9 +30,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -49,8 +46,6 @@ namespace UnityEngine
 
 	internal sealed class SceneData
 	{
-		static int _next;
-		public readonly int handle = ++_next;
 		public string name;
 		public bool loaded;
 	}
@@ -61,9 +56,7 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get; internal set; }
 		public static float time { get; internal set; }
 		public static float unscaledTime { get; internal set; }
-		public static float realtimeSinceStartup { get { return unscaledTime; } }
 		public static float timeScale { get; set; } = 1f;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static int frameCount { get; internal set; }
 
 		internal static void Reset() { deltaTime = unscaledDeltaTime = time = unscaledTime = 0f; timeScale = 1f; frameCount = 0; }

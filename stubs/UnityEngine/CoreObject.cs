@@ -19,7 +19,6 @@ namespace UnityEngine
 
 		public HideFlags hideFlags { get; set; }
 		public virtual string name { get { return _name; } set { _name = value; } }
-		public int GetInstanceID() { return _id; }
 
 		// A destroyed object compares equal to null, as in Unity.
 		static bool IsNull(Object o) { return (object)o == null || o._destroyed; }
@@ -80,7 +79,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return _activeSelf; } }
 		public bool activeInHierarchy { get { return _activeSelf && (_transform._parent == null || _transform._parent.gameObject.activeInHierarchy); } }
-		public SceneManagement.Scene scene { get { return new SceneManagement.Scene(Engine.SceneOf(this)); } }
 
 		public void SetActive(bool value)
 		{
@@ -107,10 +105,8 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return Engine.InChildren(this, typeof(T), includeInactive).Cast<T>().ToArray(); }
 
 		public void SendMessage(string methodName, object value = null) { Engine.SendMessage(this, methodName, value); }
-		public bool CompareTag(string t) { return tag == t; }
 
 		public static GameObject FindGameObjectWithTag(string tag) { return Engine.LiveObjects().FirstOrDefault(g => g.tag == tag); }
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject Find(string name) { return Engine.LiveObjects().FirstOrDefault(g => g.name == name); }
 	}
 
@@ -129,7 +125,6 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
 		public void SendMessage(string methodName, object value = null) { _gameObject.SendMessage(methodName, value); }
-		public bool CompareTag(string t) { return _gameObject.tag == t; }
 	}
 
 	public class Behaviour : Component
@@ -156,10 +151,6 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 		public Coroutine StartCoroutine(string methodName, object value) { return Engine.StartCoroutine(this, methodName, value); }
 		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.methodName == methodName); }
-		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.routine == routine); }
-		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class Transform : Component, IEnumerable
@@ -185,30 +176,23 @@ namespace UnityEngine
 			get { return _parent == null ? _localRotation : _parent.rotation * _localRotation; }
 			set { _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return _localRotation.eulerAngles; } set { _localRotation = Quaternion.Euler(value); } }
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
+		public Vector3 localEulerAngles { get { return _localRotation.eulerAngles; } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 		static Vector3 Unscale(Vector3 a, Vector3 s) { return new Vector3(s.x == 0 ? 0 : a.x / s.x, s.y == 0 ? 0 : a.y / s.y, s.z == 0 ? 0 : a.z / s.z); }
 
 		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Scale(lossyScale, p); }
 		public Vector3 InverseTransformPoint(Vector3 p) { return Unscale(Quaternion.Inverse(rotation) * (p - position), lossyScale); }
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
 		public Transform parent { get { return _parent; } set { SetParent(value); } }
 		public Transform root { get { return _parent == null ? this : _parent.root; } }
 		public int childCount { get { return _children.Count; } }
-		public Transform GetChild(int index) { return _children[index]; }
-		public Transform Find(string n) { return _children.FirstOrDefault(c => c.name == n); }
 		public IEnumerator GetEnumerator() { return _children.ToList().GetEnumerator(); }
-		public int GetSiblingIndex() { return _parent == null ? 0 : _parent._children.IndexOf(this); }
+		public Transform GetChild(int index) { return _children[index]; }
 		public void SetAsLastSibling() { if (_parent != null) { _parent._children.Remove(this); _parent._children.Add(this); } }
-		public void SetAsFirstSibling() { if (_parent != null) { _parent._children.Remove(this); _parent._children.Insert(0, this); } }
-		public bool IsChildOf(Transform p) { return this == p || (_parent != null && _parent.IsChildOf(p)); }
 
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
@@ -237,14 +221,12 @@ namespace UnityEngine
 		public Vector2 anchoredPosition { get; set; }
 		public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
 
 		internal override void CopyLocal(Transform from)
 		{
 			base.CopyLocal(from);
 			RectTransform r = from as RectTransform;
-			if (r != null) { anchoredPosition = r.anchoredPosition; anchorMin = r.anchorMin; anchorMax = r.anchorMax; pivot = r.pivot; sizeDelta = r.sizeDelta; }
+			if (r != null) { anchoredPosition = r.anchoredPosition; anchorMin = r.anchorMin; anchorMax = r.anchorMax; }
 		}
 	}
 }

@@ -134,9 +134,6 @@ namespace UnityEngine
 		public static void SetInt(string key, int value) { Set(key, value); }
 		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value ?? string.Empty); }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 	}
 
 	public static class Application
@@ -145,7 +142,6 @@ namespace UnityEngine
 		public static bool isPlaying { get { return true; } }
 		public static bool runInBackground { get; set; }
 		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.High;
-		public static string persistentDataPath { get { return Path.GetTempPath(); } }
 		public static void Quit() { EngineHost.Write("Application.Quit"); EngineHost.QuitRequested = true; }
 		public static void OpenURL(string url) { EngineHost.Write("Application.OpenURL " + url); }
 	}
@@ -158,7 +154,6 @@ namespace UnityEngine
 		public static void LogError(object message) { EngineHost.Write("Error: " + message); }
 		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception) { EngineHost.Write("Exception: " + exception); }
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
 	}
 
 	public static class Screen
@@ -178,7 +173,6 @@ namespace UnityEngine
 	public static class Handheld
 	{
 		public static void Vibrate() { EngineHost.Write("Handheld.Vibrate"); }
-		public static void StartActivityIndicator() { }
 		public static void StopActivityIndicator() { }
 	}
 
@@ -232,7 +226,6 @@ namespace UnityEngine.SceneManagement
 		internal Scene(SceneData data) { _data = data; }
 
 		public string name { get { return _data != null ? _data.name : null; } }
-		public int handle { get { return _data != null ? _data.handle : 0; } }
 		public bool isLoaded { get { return _data != null && _data.loaded; } }
 		public bool IsValid() { return isLoaded; }
 		public GameObject[] GetRootGameObjects() { return _data == null ? new GameObject[0] : Engine.Roots(_data).ToArray(); }
@@ -254,6 +247,5 @@ namespace UnityEngine.SceneManagement
 
 		public static Scene GetSceneByName(string name) { return new Scene(Engine._scenes.FirstOrDefault(s => s.name == name && s.loaded)); }
 		public static Scene GetActiveScene() { return new Scene(Engine.ActiveScene()); }
-		public static int sceneCount { get { return Engine._scenes.Count; } }
 	}
 }

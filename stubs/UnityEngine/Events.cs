@@ -14,7 +14,6 @@ namespace UnityEngine.Events
 		[NonSerialized] List<UnityAction> _calls;
 
 		public void AddListener(UnityAction call) { (_calls = _calls ?? new List<UnityAction>()).Add(call); }
-		public void RemoveListener(UnityAction call) { if (_calls != null) _calls.Remove(call); }
 		public void RemoveAllListeners() { _calls = null; }
 
 		// A listener may add or remove listeners: the ones present at the call are invoked.
@@ -31,8 +30,6 @@ namespace UnityEngine.Events
 		[NonSerialized] List<UnityAction<T0>> _calls;
 
 		public void AddListener(UnityAction<T0> call) { (_calls = _calls ?? new List<UnityAction<T0>>()).Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { if (_calls != null) _calls.Remove(call); }
-		public void RemoveAllListeners() { _calls = null; }
 
 		public void Invoke(T0 arg0)
 		{

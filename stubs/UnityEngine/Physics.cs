@@ -6,18 +6,14 @@ namespace UnityEngine
 {
 	public class Collider : Component
 	{
-		[SerializeField] bool m_Enabled = true;
 		[SerializeField] float m_Radius = 0.5f;
-		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 		public float radius { get { return m_Radius; } set { m_Radius = value; } }
 	}
 
 	public struct RaycastHit
 	{
 		public Collider collider { get; internal set; }
-		public Vector3 point { get; internal set; }
 		public float distance { get; internal set; }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
 	public static class Physics
@@ -32,7 +28,7 @@ namespace UnityEngine
 			return hits.Length > 0;
 		}
 
-		// Every active, enabled collider in the loaded scenes that the ray enters within maxDistance, nearest first.
+		// Every active collider in the loaded scenes that the ray enters within maxDistance, nearest first.
 		// As in Unity, a collider that holds the origin is not hit.
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
@@ -40,13 +36,13 @@ namespace UnityEngine
 			List<RaycastHit> hits = new List<RaycastHit>();
 			foreach (Collider c in Object.FindObjectsOfType<Collider>())
 			{
-				if (!c.enabled || !c.gameObject.activeInHierarchy || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
+				if (!c.gameObject.activeInHierarchy || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
 				Vector3 m = origin - c.transform.position;
 				float b = Vector3.Dot(m, d), cc = m.sqrMagnitude - c.radius * c.radius;
 				if (cc <= 0 || b > 0 || b * b - cc < 0) continue;
 				float t = -b - Mathf.Sqrt(b * b - cc);
 				if (t > maxDistance) continue;
-				hits.Add(new RaycastHit { collider = c, point = origin + d * t, distance = t });
+				hits.Add(new RaycastHit { collider = c, distance = t });
 			}
 			hits.Sort((x, y) => x.distance.CompareTo(y.distance));
 			return hits.ToArray();

@@ -54,7 +54,6 @@ namespace UnityEngine
 		public bool isDone { get { return _isDone; } }
 		// Null on success; the status or the failure's message otherwise.
 		public string error { get { return _error; } }
-		public byte[] bytes { get { return _bytes; } }
 		public string text { get { return System.Text.Encoding.UTF8.GetString(_bytes); } }
 		public Texture2D texture
 		{

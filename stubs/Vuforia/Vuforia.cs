@@ -12,7 +12,7 @@ namespace Vuforia
 
 	public class TrackableBehaviour : MonoBehaviour
 	{
-		public enum Status { NOT_FOUND, UNKNOWN, UNDEFINED, DETECTED, TRACKED, EXTENDED_TRACKED }
+		public enum Status { NOT_FOUND, DETECTED, TRACKED, EXTENDED_TRACKED }
 
 		Status mStatus = Status.NOT_FOUND;
 		readonly List<ITrackableEventHandler> mHandlers = new List<ITrackableEventHandler>();
@@ -52,8 +52,8 @@ namespace Vuforia
 
 	public abstract class TargetFinder
 	{
-		public enum InitState { INIT_DEFAULT, INIT_RUNNING, INIT_SUCCESS, INIT_ERROR_NO_NETWORK_CONNECTION, INIT_ERROR_SERVICE_NOT_AVAILABLE }
-		public enum UpdateState { UPDATE_NO_MATCH, UPDATE_NO_REQUEST, UPDATE_RESULTS_AVAILABLE, UPDATE_ERROR_NO_NETWORK_CONNECTION }
+		public enum InitState { }
+		public enum UpdateState { }
 
 		public struct TargetSearchResult
 		{
@@ -64,8 +64,6 @@ namespace Vuforia
 	public interface ICloudRecoEventHandler
 	{
 		void OnInitialized();
-		void OnInitError(TargetFinder.InitState initError);
-		void OnUpdateError(TargetFinder.UpdateState updateError);
 		void OnStateChanged(bool scanning);
 		void OnNewSearchResult(TargetFinder.TargetSearchResult targetSearchResult);
 	}
