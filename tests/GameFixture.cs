@@ -36,7 +36,7 @@ public static class GameFixture
 		Environment.SetEnvironmentVariable("COUPON_SERVER_URL", "http://127.0.0.1:" + port + "/project/index.php/");
 	}
 
-	/// <summary>Resets the engine, the Facebook stand-in and the server; startHost false leaves the host unstarted.</summary>
+	/// <summary>Resets the engine, the game's user, the Facebook stand-in and the server; startHost false leaves the host unstarted.</summary>
 	public static string Boot(string prefsFile = null, bool startHost = true, bool keepServer = false)
 	{
 		if (!keepServer || _server == null)
@@ -52,7 +52,11 @@ public static class GameFixture
 		EngineHost.Reset();
 		// A quit in an earlier test leaves the managers refusing their instance.
 		typeof(TManager<SceneMgr>).GetField("_applicationQuit", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-		FB.LogOut();
+		// A new start: no user from the last reply yet, and FB.Init reads the kept Facebook session back.
+		FieldInfo user = typeof(LocalData).GetField("_userInfo", BindingFlags.NonPublic | BindingFlags.Static);
+		user.SetValue(null, Activator.CreateInstance(user.FieldType));
+		typeof(FB).GetProperty("IsInitialized").SetValue(null, false);
+		typeof(AccessToken).GetProperty("CurrentAccessToken").SetValue(null, null);
 		FB.CancelNextDialog = false;
 		FB.AgeRange = new Dictionary<string, object> { { "min", 21 } };
 		UnityEngine.Random.InitState(7);

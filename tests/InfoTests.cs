@@ -135,6 +135,9 @@ namespace Tests
 			Assert.False(Active("_couponList"));
 			Assert.Matches("^" + Expiry + "One free drink\\.$", Text("_desc"));
 			Assert.NotNull(GameFixture.Find<RawImage>("_barcode").texture);
+			Run("click _useButton", "click _btnOK", "wait 0.15");	// the game scene's sound manager is inactive under the push
+			AudioSource sound = GameFixture.Find<AudioSource>("CSoundEffectMgr");
+			Assert.True(sound.isPlaying && sound.clip.name == "STAMP");
 		}
 
 		[Fact]

@@ -90,19 +90,17 @@ namespace Tests
 			Assert.Contains(today ? "/files/page1.png" : "/files/page0.png", opened);
 		}
 
-		// Signed in to Facebook from an earlier session: the last notice leads on to the next scene.
+		// Signed in to Facebook on an earlier run: the last notice leads on to the next scene.
 		[Fact]
 		public void NoticesEndInTheNextSceneWhenFacebookIsAlreadySignedIn()
 		{
 			GameFixture.Boot();
-			PlayerPrefs.SetInt("@Permission", 1);
 			PlayerPrefs.SetInt("@tutorial", 1);
+			Run("click _btnTouchStart", "click _btnAllAgree", "click _agreementBtn", "frames 2", "click _btnFacebook", "frames 2", "wait 3");
+			Assert.Equal("game", GameFixture.ActiveSceneName());
 			SecondRun();
-			CFacebookMgr.instance.Login(null);
 			Run("frames 2", "click _btnTouchStart", "frames 2", "click _exitBtn", "frames 2", "click _exitBtn", "wait 3");
 			Assert.Equal("game", GameFixture.ActiveSceneName());
-			object user = ServerUser("facebook:" + FB.TestUserId);
-			Assert.Equal("Over 21", user.GetType().GetField("Age").GetValue(user));
 		}
 
 		[Fact]
@@ -133,9 +131,11 @@ namespace Tests
 			Run("click _btnFacebook", "frames 2", "wait 3");
 			Assert.Equal("tutorial", GameFixture.ActiveSceneName());
 			Assert.Contains("publish_actions", AccessToken.CurrentAccessToken.Permissions);
-			Assert.NotNull(ServerUser("facebook:" + FB.TestUserId));
 			Assert.Equal("male", PlayerPrefs.GetString("@Gender"));
 			Assert.Equal("Over 21", PlayerPrefs.GetString("@Age"));
+			object user = ServerUser("facebook:" + FB.TestUserId);	// the reply's user: gender and age sent after it
+			Assert.Equal("male", user.GetType().GetField("Gender").GetValue(user));
+			Assert.Equal("Over 21", user.GetType().GetField("Age").GetValue(user));
 		}
 
 		[Fact]
@@ -169,7 +169,7 @@ namespace Tests
 			FB.AgeRange = new Dictionary<string, object>();
 			if (min != null) FB.AgeRange["min"] = min.Value;
 			if (max != null) FB.AgeRange["max"] = max.Value;
-			Run("click _btnTouchStart", "click _btnFacebook", "frames 2");
+			Run("click _btnTouchStart", "click _btnFacebook", "frames 3");
 			Assert.Equal(age, PlayerPrefs.GetString("@Age"));
 		}
 

@@ -253,24 +253,24 @@ public class UILauncher : SceneWithMonoBehaviour<UILauncher>
             LocalData.SetUserInfo( () =>
             {
                 Next();
+
+                if (CFacebookMgr.instance != null &&
+                     FB.IsLoggedIn)
+                {
+                    string userID = CFacebookMgr.UserID;
+                
+                    if (!string.IsNullOrEmpty(userID))
+                    {
+
+                        FB.API("/me?fields=gender", Facebook.Unity.HttpMethod.GET, GetUserGender);
+                        FB.API("/me?fields=age_range", Facebook.Unity.HttpMethod.GET, GetUserAge);
+                        LocalData.SetAdditionalInfo(null);
+                    }
+                }
             });
             if (CGoogleMgr._instance != null)
             {
                 CGoogleMgr._instance._googleAnalystics.LogEvent("Start", "Login", "Facebook",1);
-            }
-
-            if (CFacebookMgr.instance != null &&
-                 FB.IsLoggedIn)
-            {
-                string userID = CFacebookMgr.UserID;
-                
-                if (!string.IsNullOrEmpty(userID))
-                {
-
-                    FB.API("/me?fields=gender", Facebook.Unity.HttpMethod.GET, GetUserGender);
-                    FB.API("/me?fields=age_range", Facebook.Unity.HttpMethod.GET, GetUserAge);
-                    LocalData.SetAdditionalInfo(null);
-                }
             }
         }
 

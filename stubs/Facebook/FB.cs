@@ -1,5 +1,5 @@
 // Stand-in for the Facebook SDK (a sign-in service, not rebuilt): no network; a login grants the asked
-// permissions to a fixed test user and Graph queries are answered from their `fields`. Only the members the game calls.
+// permissions to a fixed test user, kept to the next start, and Graph queries are answered from their `fields`. Only the members the game calls.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -45,9 +45,12 @@ namespace Facebook.Unity
 		public string UserId { get; private set; }
 		public IEnumerable<string> Permissions { get; private set; }
 
+		// Kept with the PlayerPrefs, as the SDK keeps its session between starts; FB.Init reads it back.
 		internal static void Set(string userId, IEnumerable<string> permissions)
 		{
 			CurrentAccessToken = userId == null ? null : new AccessToken { UserId = userId, Permissions = permissions.ToList() };
+			PlayerPrefs.SetString("FB.UserId", userId ?? "");
+			PlayerPrefs.SetString("FB.Permissions", userId == null ? "" : string.Join(",", permissions));
 		}
 	}
 
@@ -76,6 +79,8 @@ namespace Facebook.Unity
 		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null)
 		{
 			IsInitialized = true;
+			string userId = PlayerPrefs.GetString("FB.UserId");
+			AccessToken.Set(userId == "" ? null : userId, PlayerPrefs.GetString("FB.Permissions").Split(','));
 			if (onInitComplete != null)
 				onInitComplete();
 		}
