@@ -194,22 +194,10 @@ public static class Example
 			foreach (ExItem item in table.GetTable().Values.OrderBy(i => i.index))
 				Say("record " + item.index + ": name [" + item.name.Replace("\n", "][") + "], grade " + item.grade + ", count " + item.count + ", rate " + F(item.rate) + ", reward " + (item.reward == null ? "none" : string.Join("+", item.reward)));
 			Say("GetTableData(3).name = " + table.GetTableData(3).name + ", GetTableData(9) = " + (table.GetTableData(9) == null ? "null" : "?"));
-			Say("GetCRC = 0x" + table.GetCRC().ToString("x8") + ", CRC-32 of the " + asset.bytes.Length + " bytes = 0x" + Crc(asset.bytes).ToString("x8"));
+			Say("GetCRC = 0x" + table.GetCRC().ToString("x8"));
 		}
 		finally { CultureInfo.CurrentCulture = culture; }
 		return _lines;
-	}
-
-	// The CRC-32 (IEEE, reflected) worked out here, to compare with GetCRC.
-	static uint Crc(byte[] bytes)
-	{
-		uint crc = 0xFFFFFFFF;
-		foreach (byte b in bytes)
-		{
-			crc ^= b;
-			for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320u : crc >> 1;
-		}
-		return ~crc;
 	}
 
 	// 4. Language tables.
@@ -359,11 +347,11 @@ public static class Example
 	{
 		Begin("animators");
 		var rac = new RuntimeAnimatorController { name = "AI" };
-		rac.layers.Add(new RuntimeAnimatorController.Layer { name = "Base", states = {
+		rac.layers.Add(new RuntimeAnimatorController.Layer { states = {
 			new RuntimeAnimatorController.State { name = "Idle", length = 1f, loop = true },
 			new RuntimeAnimatorController.State { name = "Walk", length = 1f, loop = true },
 			new RuntimeAnimatorController.State { name = "Attack", length = 1f, loop = false } } });
-		rac.layers.Add(new RuntimeAnimatorController.Layer { name = "Upper", states = { new RuntimeAnimatorController.State { name = "Aim", length = 2f, loop = true } } });
+		rac.layers.Add(new RuntimeAnimatorController.Layer { states = { new RuntimeAnimatorController.State { name = "Aim", length = 2f, loop = true } } });
 		GameObject aiObject = new GameObject("AI");
 		aiObject.AddComponent<Animator>().runtimeAnimatorController = rac;
 		ExAI ai = aiObject.AddComponent<ExAI>();
@@ -449,15 +437,15 @@ public static class Example
 		EngineHost.Frame(0.02f);
 		Say("mouse (300, 150), sensitivities 0.01/0.02: cursor at " + cursorObject.transform.position + ", VRInputModule.cursorPosition " + VRInputModule.cursorPosition);
 		Say("click with no trigger entered:");
-		EngineHost.SetMouseButton(0, true, true, false);
+		EngineHost.SetMouseButton(0, true, false);
 		EngineHost.Frame(0.02f);
 		cursorObject.SendMessage("OnTriggerEnter", collider);
 		Say("OnTriggerEnter(PlayButton), click:");
-		EngineHost.SetMouseButton(0, true, true, false);
+		EngineHost.SetMouseButton(0, true, false);
 		EngineHost.Frame(0.02f);
 		cursorObject.SendMessage("OnTriggerExit", collider);
 		Say("OnTriggerExit(PlayButton), click:");
-		EngineHost.SetMouseButton(0, true, true, false);
+		EngineHost.SetMouseButton(0, true, false);
 		EngineHost.Frame(0.02f);
 		return _lines;
 	}

@@ -295,7 +295,7 @@ public static class Content
 		GameObject animated = Obj("_anim", Obj("_startView", logicRoot.transform).transform, typeof(Animator), typeof(AnimCallback));
 		_cache["_animCallback"] = animated;
 		Animator animator = animated.GetComponent<Animator>();
-		animator.runtimeAnimatorController = new RuntimeAnimatorController { name = "StartView", layers = { new RuntimeAnimatorController.Layer { name = "Base", states = {
+		animator.runtimeAnimatorController = new RuntimeAnimatorController { name = "StartView", layers = { new RuntimeAnimatorController.Layer { states = {
 			new RuntimeAnimatorController.State { name = "idle", loop = true },
 			new RuntimeAnimatorController.State { name = "run", length = 2f, events = {
 				new RuntimeAnimatorController.Event { normalizedTime = 1f, functionName = "Complate", stringParameter = "run" } } } } } } };

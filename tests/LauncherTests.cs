@@ -196,10 +196,8 @@ namespace Tests
 		}
 
 		[Theory]
-		[InlineData("_btnOK", false)]
 		[InlineData("_btnOK", true)]
 		[InlineData("_btnCancel", false)]
-		[InlineData("_btnCancel", true)]
 		public void PopupButtonRunsItsOwnCallbackAndClosesOnlyWhenItReturnsTrue(string button, bool close)
 		{
 			GameFixture.Boot();

@@ -137,8 +137,8 @@ namespace Tests
 		{
 			EngineHost.Reset();
 			var rac = new RuntimeAnimatorController { name = "AI" };
-			rac.layers.Add(new RuntimeAnimatorController.Layer { name = "Base", states = { new RuntimeAnimatorController.State { name = "Idle", length = 1f, loop = true } } });
-			rac.layers.Add(new RuntimeAnimatorController.Layer { name = "Upper", states = { new RuntimeAnimatorController.State { name = "Aim", length = 1f, loop = true } } });
+			rac.layers.Add(new RuntimeAnimatorController.Layer { states = { new RuntimeAnimatorController.State { name = "Idle", length = 1f, loop = true } } });
+			rac.layers.Add(new RuntimeAnimatorController.Layer { states = { new RuntimeAnimatorController.State { name = "Aim", length = 1f, loop = true } } });
 			GameObject go = new GameObject("AI");
 			go.AddComponent<Animator>().runtimeAnimatorController = rac;
 			ExAI ai = go.AddComponent<ExAI>();

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Once = 1, Loop = 2 }
 
 	// The host makes clips: new AnimationClip { name = "Idle", length = 1f, wrapMode = WrapMode.Loop }.
 	public class AnimationClip : Object
@@ -105,16 +105,15 @@ namespace UnityEngine
 			get { foreach (AnimationState s in _states.Values) if (s.enabled) return true; return false; }
 		}
 
-		// A looping state goes on; ClampForever holds its last frame; any other stops at its length.
+		// A looping state goes on; any other stops at its length.
 		void Update()
 		{
 			foreach (AnimationState s in _states.Values)
 			{
 				if (!s.enabled) continue;
 				s.time += Time.deltaTime * s.speed;
-				if (s.time < s.length || s.wrapMode == WrapMode.Loop || s.wrapMode == WrapMode.PingPong) continue;
-				if (s.wrapMode == WrapMode.ClampForever) s.time = s.length;
-				else { s.enabled = false; s.time = 0; }
+				if (s.time < s.length || s.wrapMode == WrapMode.Loop) continue;
+				s.enabled = false; s.time = 0;
 			}
 		}
 	}

@@ -8,7 +8,7 @@ namespace UnityEngine
 {
 	// What the editor's controller asset holds, filled by the host: layers of states, the first state of a
 	// layer being its default, and clip events at a normalized time that call a function on the object, e.g.
-	// new RuntimeAnimatorController { layers = { new RuntimeAnimatorController.Layer { name = "Base", states = {
+	// new RuntimeAnimatorController { layers = { new RuntimeAnimatorController.Layer { states = {
 	//     new RuntimeAnimatorController.State { name = "run", length = 1f, events = {
 	//         new RuntimeAnimatorController.Event { normalizedTime = 1f, functionName = "Complate" } } } } } } }
 	public class RuntimeAnimatorController : Object
@@ -33,7 +33,6 @@ namespace UnityEngine
 		[Serializable]
 		public class Layer
 		{
-			public string name;
 			public List<State> states = new List<State>();
 		}
 

@@ -35,7 +35,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;
-		internal IEnumerator routine;
 		internal string methodName;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object wait;
@@ -55,11 +54,10 @@ namespace UnityEngine
 		public static float deltaTime { get; internal set; }
 		public static float unscaledDeltaTime { get; internal set; }
 		public static float time { get; internal set; }
-		public static float unscaledTime { get; internal set; }
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; internal set; }
 
-		internal static void Reset() { deltaTime = unscaledDeltaTime = time = unscaledTime = 0f; timeScale = 1f; frameCount = 0; }
+		internal static void Reset() { deltaTime = unscaledDeltaTime = time = 0f; timeScale = 1f; frameCount = 0; }
 	}
 
 	internal static class Engine
@@ -127,8 +125,7 @@ namespace UnityEngine
 				return go._transform;
 			}
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-					if (t != null && go.GetComponent(t) == null) AddComponent(go, t);
+				if (go.GetComponent(req.m_Type0) == null) AddComponent(go, req.m_Type0);
 
 			var c = (Component)Activator.CreateInstance(type, true);
 			c._gameObject = go;
@@ -254,7 +251,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			var c = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+			var c = new Coroutine { owner = owner, methodName = methodName };
 			c.stack.Push(routine);
 			_coroutines.Add(c);
 			Step(c);
@@ -541,7 +538,6 @@ namespace UnityEngine
 		{
 			Time.unscaledDeltaTime = dt;
 			Time.deltaTime = dt * Time.timeScale;
-			Time.unscaledTime += dt;
 			Time.time += Time.deltaTime;
 			Time.frameCount++;
 
@@ -654,13 +650,12 @@ namespace UnityEngine
 			Output = null;
 		}
 
-		public static void Tap() { Input._mouseUp[0] = true; Input._touches.Add(new Touch { phase = TouchPhase.Ended, tapCount = 1 }); }
-		public static void SetMouseButton(int button, bool down, bool held, bool up) { Input._mouseDown[button] = down; Input._mouseHeld[button] = held; Input._mouseUp[button] = up; }
+		public static void Tap() { Input._mouseUp[0] = true; Input._touches.Add(new Touch { phase = TouchPhase.Ended }); }
+		public static void SetMouseButton(int button, bool down, bool up) { Input._mouseDown[button] = down; Input._mouseUp[button] = up; }
 		public static void SetMousePosition(Vector3 position) { Input.mousePosition = position; }
 		public static void KeyDown(KeyCode key) { Input._keysDown.Add(Input.KeyName(key)); }
 		public static void SetKey(string name, bool held) { if (held) Input._keysHeld.Add(name); else Input._keysHeld.Remove(name); }
 		public static void SetButton(string name, bool down, bool held, bool up) { Input._buttons[name] = new[] { down, held, up }; }
 		public static void SetAxis(string name, float value) { Input._axes[name] = value; }
-		public static string[] JoystickNames { get { return Input._joysticks; } set { Input._joysticks = value; } }
 	}
 }

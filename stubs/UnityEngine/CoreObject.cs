@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+	public enum HideFlags { NotEditable = 8, HideAndDontSave = 61 }
 
 	public class Object
 	{
@@ -36,8 +36,6 @@ namespace UnityEngine
 		internal Object ShallowCopy() { return (Object)MemberwiseClone(); }
 
 		public static Object Instantiate(Object original) { return Engine.Instantiate(original, null, true); }
-		public static Object Instantiate(Object original, Transform parent) { return Engine.Instantiate(original, parent, false); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Engine.Instantiate(original, parent, instantiateInWorldSpace); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Instantiate(original, null, true); }
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Engine.Instantiate(original, parent, worldPositionStays); }
 
@@ -63,7 +61,6 @@ namespace UnityEngine
 		public int layer { get; set; }
 		public string tag { get; set; } = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] components)
 		{
 			this.name = name;
@@ -116,15 +113,12 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return _gameObject; } }
 		public Transform transform { get { return _gameObject._transform; } }
-		public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
 		public override string name { get { return _gameObject != null ? _gameObject.name : base.name; } set { if (_gameObject != null) _gameObject.name = value; else base.name = value; } }
 
 		public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
 		public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
-		public void SendMessage(string methodName, object value = null) { _gameObject.SendMessage(methodName, value); }
 	}
 
 	public class Behaviour : Component

@@ -10,35 +10,29 @@ using System.Text;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXDashboardPlayer = 4, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-	public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
+	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXDashboardPlayer = 4, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum ThreadPriority { High = 4 }
 	public enum SystemLanguage { Chinese = 6, English = 10, French = 14, German = 15, Japanese = 22, Korean = 23, Russian = 30, Spanish = 34, Unknown = 42 }
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, A = 97, D = 100, S = 115, W = 119, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, RightShift = 303, LeftShift = 304 }
+	public enum TouchPhase { Ended = 3 }
+	public enum KeyCode { Escape = 27, LeftShift = 304 }
 
 	public struct Touch
 	{
-		public int fingerId;
-		public Vector2 position;
 		public TouchPhase phase;
-		public int tapCount;
 	}
 
 	public class LocationService
 	{
-		public bool isEnabledByUser { get { return false; } }
 		public void Start() { Debug.Log("LocationService.Start"); }
-		public void Stop() { }
 	}
 
 	public static class Input
 	{
-		internal static readonly bool[] _mouseDown = new bool[3], _mouseHeld = new bool[3], _mouseUp = new bool[3];
+		internal static readonly bool[] _mouseDown = new bool[3], _mouseUp = new bool[3];
 		internal static readonly List<Touch> _touches = new List<Touch>();
 		internal static readonly HashSet<string> _keysDown = new HashSet<string>(), _keysHeld = new HashSet<string>();
 		internal static readonly Dictionary<string, bool[]> _buttons = new Dictionary<string, bool[]>();
 		internal static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
-		internal static string[] _joysticks = new string[0];
 
 		public static Vector3 mousePosition { get; internal set; }
 		public static LocationService location { get; } = new LocationService();
@@ -46,21 +40,11 @@ namespace UnityEngine
 		public static Touch GetTouch(int index) { return _touches[index]; }
 
 		public static bool GetMouseButtonDown(int button) { return _mouseDown[button]; }
-		public static bool GetMouseButton(int button) { return _mouseHeld[button]; }
 		public static bool GetMouseButtonUp(int button) { return _mouseUp[button]; }
 
 		internal static string KeyName(KeyCode key)
 		{
-			switch (key)
-			{
-				case KeyCode.LeftShift: return "left shift";
-				case KeyCode.RightShift: return "right shift";
-				case KeyCode.UpArrow: return "up";
-				case KeyCode.DownArrow: return "down";
-				case KeyCode.LeftArrow: return "left";
-				case KeyCode.RightArrow: return "right";
-				default: return key.ToString().ToLowerInvariant();
-			}
+			return key == KeyCode.LeftShift ? "left shift" : key.ToString().ToLowerInvariant();
 		}
 		public static bool GetKey(string name) { return _keysHeld.Contains(name) || _keysDown.Contains(name); }
 		public static bool GetKey(KeyCode key) { return GetKey(KeyName(key)); }
@@ -72,7 +56,7 @@ namespace UnityEngine
 		public static bool GetButton(string name) { return Button(name, 1); }
 		public static bool GetButtonUp(string name) { return Button(name, 2); }
 		public static float GetAxis(string name) { float v; return _axes.TryGetValue(name, out v) ? v : 0f; }
-		public static string[] GetJoystickNames() { return _joysticks; }
+		public static string[] GetJoystickNames() { return new string[0]; }	// no joystick on the host
 
 		/// <summary>What lasts one frame (downs, ups, touches) ends with it.</summary>
 		internal static void EndFrame()
@@ -86,9 +70,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			EndFrame();
-			Array.Clear(_mouseHeld, 0, 3);
 			_keysHeld.Clear(); _buttons.Clear(); _axes.Clear();
-			_joysticks = new string[0];
 			mousePosition = Vector3.zero;
 		}
 	}
@@ -149,10 +131,8 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { EngineHost.Write(message == null ? "Null" : message.ToString()); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { EngineHost.Write("Warning: " + message); }
 		public static void LogError(object message) { EngineHost.Write("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception) { EngineHost.Write("Exception: " + exception); }
 	}
 
@@ -176,11 +156,6 @@ namespace UnityEngine
 		public static void StopActivityIndicator() { }
 	}
 
-	public class ResourceRequest : AsyncOperation
-	{
-		public Object asset { get; internal set; }
-	}
-
 	/// <summary>Over the assets the host registers with EngineHost.RegisterResource.</summary>
 	public static class Resources
 	{
@@ -188,8 +163,7 @@ namespace UnityEngine
 
 		public static Object Load(string path) { Object o; return _assets.TryGetValue(path, out o) ? o : null; }
 		public static T Load<T>(string path) where T : Object { return Load(path) as T; }
-		public static Object Load(string path, Type type) { Object o = Load(path); return type.IsInstanceOfType(o) ? o : null; }
-		public static ResourceRequest LoadAsync(string path) { return new ResourceRequest { asset = Load(path), isDone = true }; }
+		public static AsyncOperation LoadAsync(string path) { return new AsyncOperation { isDone = true }; }
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
 
 		/// <summary>Inactive objects and assets too; the array is of the asked type.</summary>
@@ -210,9 +184,8 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
 	}
 }
 
