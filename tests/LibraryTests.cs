@@ -68,6 +68,8 @@ namespace Tests
 			int click = At(l, "t=0.1 Fire1 click"), up = At(l, "t=0.3 Fire1 up");
 			int dbl = At(l, "t=0.6 Fire1 doubleClick"), press = At(l, "t=3.45 Fire1 press");
 			Assert.True(click < up && up < dbl && dbl < press && press < At(l, "t=4.15 Fire1 up"));
+			// The double-click's release reports no up of its own.
+			Assert.DoesNotContain(l.Skip(dbl).TakeWhile(s => !s.StartsWith("down, held 3 s")), s => s.Contains("Fire1 up"));
 			Has(l, "left (0.5, -1.0), right (0.5, 0.0), d-pad (0.0, 1.0), LT 0.8, RT 0.3", "axes still read: left (-0.5, -1.0)",
 				"w + d + left shift: move (1.0, 1.0), LT 1", "a + s: move (-1.0, -1.0), LT 0", "Jump click", "Android:Joy 1:LT = 0.1, LT 0.1");
 			Assert.DoesNotContain(l, s => s.StartsWith("  t=") && s.Contains("Fire2"));

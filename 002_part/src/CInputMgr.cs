@@ -84,6 +84,7 @@ public class CInputMgr : MonoBehaviour
 				else if ( _buttonInputStatus[(eInputButton)i]._state == eInputState.up &&
 						_buttonInputStatus[(eInputButton)i]._time <= _minDoubleclickTime )
 				{
+					_buttonInputStatus[(eInputButton)i]._state = eInputState.doubleClick;
 					OnInputEvent((eInputButton)i, eInputState.doubleClick);	
 				}
 			}
@@ -299,11 +300,12 @@ public class CInputMgr : MonoBehaviour
 	{
 		_inputEvent = null;
 
-		for ( int i = 0; i < _buttonInputObject.Count; i++)
+		List<object> targets = _buttonInputObject.ToList();
+		for ( int i = 0; i < targets.Count; i++)
 		{
 			// Targets are notified in HashSet order, which is not guaranteed to match registration
 			// order.
-			object target = _buttonInputObject.ToList()[i];
+			object target = targets[i];
 			IInputEvent inputEvent = target as IInputEvent;
 			if ( inputEvent != null )
 			{
