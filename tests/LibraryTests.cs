@@ -31,6 +31,43 @@ namespace Tests
 			At(l, "Particle pool t=0.8", "in use 1, idle 0");
 		}
 
+		static CPoolElement Bullets()
+		{
+			EngineHost.Reset();
+			GameObject bullet;
+			using (EngineHost.AssetScope()) bullet = new GameObject("Bullet");
+			CPoolList pool = new GameObject("Pool").AddComponent<CPoolList>();
+			pool.AddPoolElement(bullet, 1);
+			return pool.GetPoolElement("Bullet");
+		}
+
+		// A handed-out object destroyed with its new parent is taken back by the check; the next GetObject gives a live one.
+		[Fact]
+		public void PoolTakesBackAnObjectDestroyedWithItsParent()
+		{
+			CPoolElement bullets = Bullets();
+			GameObject stage = new GameObject("Stage");
+			bullets.GetObject(Vector3.zero, stage.transform);
+			Object.Destroy(stage);
+			EngineHost.Frame(0.02f);
+			EngineHost.Frame(0.35f);
+			Assert.Empty(bullets.GetEnableList());
+			GameObject next = (GameObject)bullets.GetObject(Vector3.zero, null);
+			Assert.True(next != null && next.activeSelf);
+		}
+
+		// An object put away, taken back by the check and then returned by its user is idle once, so two users never share it.
+		[Fact]
+		public void PoolHandsAnObjectReturnedTwiceToOneUserAtATime()
+		{
+			CPoolElement bullets = Bullets();
+			GameObject first = (GameObject)bullets.GetObject(Vector3.zero, null);
+			first.SetActive(false);
+			EngineHost.Frame(0.35f);
+			bullets.ReturnObject(first);
+			Assert.NotSame(bullets.GetObject(Vector3.zero, null), bullets.GetObject(Vector3.zero, null));
+		}
+
 		[Fact]
 		public void EventsReachListenersInOrderAndNotARemovedOne()
 		{

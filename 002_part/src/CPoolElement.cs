@@ -31,13 +31,12 @@ public class CPoolElement : MonoBehaviour
     }
 
     /// <summary>
-    /// Clears both lists without destroying what they held, so calling this twice leaves the first
-    /// batch of instances orphaned under this transform.
+    /// Destroys what both lists held before, so calling this twice leaves no instance of the first
+    /// batch behind.
     /// </summary>
     public void Create()            // Runtime 상에서, 게임 시작 전 data size에 맞게 미리 객체 생성
     {
-        _enableList.Clear();
-        _disableList.Clear();
+        Clear();
         for (int index = 0; index < _poolData._size; index++)
         {
             _disableList.Add(CreateObject());
@@ -68,7 +67,7 @@ public class CPoolElement : MonoBehaviour
     {
         for (int index = 0; index < _enableList.Count; index++)
         {
-            if (_enableList[index] is GameObject)
+            if (_enableList[index] is GameObject && _enableList[index] != null)
             {
                 GameObject go = (GameObject)_enableList[index];
 
@@ -110,7 +109,7 @@ public class CPoolElement : MonoBehaviour
 
     public void ReturnObject(Object obj)        // 사용 끝난 object를 수집하는 경우, 이 함수 불러오기!
     {
-        if (obj is GameObject)
+        if (obj is GameObject && obj != null)
         {
             GameObject go = (GameObject)obj;
             go.transform.SetParent(this.transform);
@@ -120,7 +119,8 @@ public class CPoolElement : MonoBehaviour
 
         _enableList.Remove(obj);
 
-        _disableList.Add(obj); 
+        if (!_disableList.Contains(obj))
+            _disableList.Add(obj); 
     }
 
     /// <summary>
@@ -134,7 +134,8 @@ public class CPoolElement : MonoBehaviour
 
         _enableList.Remove(go);
 
-        _disableList.Add(go);
+        if (!_disableList.Contains(go))
+            _disableList.Add(go);
     }
 
     public List<Object> GetEnableList()
@@ -180,8 +181,8 @@ public class CPoolElement : MonoBehaviour
     }
 
     /// <summary>
-    /// Returning an item removes it from _enableList while index still advances, so the entry that
-    /// slides into its slot is skipped until the next check.
+    /// Returning an item removes it from _enableList, so index steps back to check the entry that
+    /// slides into its slot.
     /// </summary>
     private void UpdateGameObject()         // (특정 시간마다) _enableList의 각각 object들을 조사해 unactive한 객체는 _disableList로 이전!
     {
@@ -197,9 +198,10 @@ public class CPoolElement : MonoBehaviour
             }
 
             retItem = (GameObject)_enableList[index];
-            if (!retItem.activeInHierarchy)
+            if (retItem == null || !retItem.activeInHierarchy)
             {
                 ReturnObject(_enableList[index]);
+                index--;
             }
         }
     }
@@ -220,9 +222,10 @@ public class CPoolElement : MonoBehaviour
             }
 
             retItem = (GameObject)_enableList[index];
-            if (!retItem.activeInHierarchy)      // active가 아니면 object를 disable list로 이전.
+            if (retItem == null || !retItem.activeInHierarchy)      // active가 아니면 object를 disable list로 이전.
             {
                 ReturnObject(_enableList[index]);
+                index--;
                 continue;
             }
 
@@ -243,6 +246,7 @@ public class CPoolElement : MonoBehaviour
             if (particle.isPlaying == false || retItem.activeInHierarchy == false)
             {
                 ReturnObject(retItem);
+                index--;
             }
         }
     }
@@ -259,9 +263,10 @@ public class CPoolElement : MonoBehaviour
             }
 
             retItem = (GameObject)_enableList[index];
-            if (!retItem.activeInHierarchy)
+            if (retItem == null || !retItem.activeInHierarchy)
             {
                 ReturnObject(_enableList[index]);
+                index--;
                 continue;
             }
 
@@ -280,6 +285,7 @@ public class CPoolElement : MonoBehaviour
             if (audioSource.isPlaying == false || retItem.activeInHierarchy == false)
             {
                 ReturnObject(retItem);
+                index--;
             }
         }
     }
