@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -88,6 +89,21 @@ namespace Tests
 			string xml = (string)typeof(Example).GetField("ItemsXml", BindingFlags.NonPublic | BindingFlags.Static).GetRawConstantValue();
 			uint crc = System.IO.Hashing.Crc32.HashToUInt32(new TextAsset(xml).bytes);
 			At(l, "GetCRC = 0x" + crc.ToString("x8"));
+		}
+
+		// A table's dotted decimals read the same where the culture writes a decimal comma.
+		[Fact]
+		public void TablesReadDottedDecimalsUnderACommaCulture()
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				CGameTable<ExItem> table = new CGameTable<ExItem>();
+				table.LoadTable(new TextAsset("<items><item><index>1</index><rate>1.25</rate></item></items>") { name = "items" });
+				Assert.Equal(1.25f, table.GetTableData(1).rate);
+			}
+			finally { CultureInfo.CurrentCulture = culture; }
 		}
 
 		[Fact]

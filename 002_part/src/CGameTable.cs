@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Xml;
 using System.IO;
+using System.Globalization;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
@@ -168,8 +169,8 @@ public class CGameTable<T> where T : CTableDataBase, new()
 		}
 		else
 		{
-			// Uses the current culture, so decimal separators in the XML must match it.
-			obj = Convert.ChangeType(value, type);
+			// Uses the invariant culture, so decimals in the XML take a dot whatever the device's culture.
+			obj = Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 		}
 
 		return obj;
