@@ -208,5 +208,25 @@ namespace Tests
 			Assert.Equal(new[] { button }, called);
 			Assert.Equal(!close, PopupOpen());
 		}
+
+		// The server down at the start: the terms and the notices each push a retry popup; each OK retries its own list.
+		[Fact]
+		public void TwoRetryPopupsShowInTurnAndEachOkRetriesItsOwnList()
+		{
+			GameFixture.Boot(startHost: false);
+			string live = Environment.GetEnvironmentVariable("COUPON_SERVER_URL");
+			GameFixture.PointAt(GameFixture.FreePort());
+			LocalData._termsInfo = new CTermsInfo();
+			LocalData._popupInfo = new CPopupInfo();
+			Host.Start();
+			Run("frames 20");
+			Environment.SetEnvironmentVariable("COUPON_SERVER_URL", live);
+			Run("click _btnOK", "frames 8");
+			Assert.True(PopupOpen());
+			Run("click _btnOK", "frames 8");
+			Assert.False(PopupOpen());
+			Assert.NotNull(LocalData._termsInfo._termsDataList);
+			Assert.NotNull(LocalData._popupInfo._popupDataList);
+		}
 	}
 }

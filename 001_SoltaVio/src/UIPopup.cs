@@ -103,9 +103,11 @@ public class UIPopup : MonoBehaviour
         data.cbOK = cbOK;
         data.cbCancel = cbCancel;
 
-        // The data is shown now only when the queue is empty; otherwise it waits in the queue.
+        // The data joins the queue, whose head is the popup shown; it is shown now only when the
+        // queue was empty, otherwise it waits until Pop reaches it.
         if (_instance._queues.Count == 0)
         {
+            _instance._queues.Enqueue(data);
             _instance.Show(data);
         }
         else
@@ -213,7 +215,8 @@ public class UIPopup : MonoBehaviour
             return;
         }
 
-        // Each Pop drops one queued entry; the popup object goes only once none remain.
+        // Each Pop drops the entry shown and shows the next one; the popup object goes only once
+        // none remain.
         if (_instance._queues.Count > 0)
         {
             _instance._queues.Dequeue();
@@ -223,6 +226,10 @@ public class UIPopup : MonoBehaviour
         {
             DestroyImmediate(_instance.gameObject);
             _instance = null;
+        }
+        else
+        {
+            _instance.Show(_instance._queues.Peek());
         }
     }
 }
