@@ -30,6 +30,15 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AnErrorCodeForTheCouponListLeavesNoDiscountType()
+		{
+			GameFixture.Boot();
+			Assert.False(Call(cb => LocalData.GetCouponList(cb)));
+			Assert.Equal("존재하지 않는 계정 정보", PopupText());
+			Assert.Null(LocalData.GetDiscountType(1));
+		}
+
+		[Fact]
 		public void AServerThatIsDownGivesTheRetryPopupWhoseOkTriesAgain()
 		{
 			GameFixture.Boot();

@@ -296,7 +296,7 @@ public static class LocalData
 	{
 		string discountType = null;
 
-		if(CouponInfo.Value._couponDataList == null)
+		if(CouponInfo == null || CouponInfo.Value._couponDataList == null)
 		{
 			Debug.Log("GetDiscountType == null");
 			return null;
