@@ -119,6 +119,17 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AnEmptyCouponListFromTheServerShowsTheSign()
+		{
+			ToInfo(1);
+			Assert.True(Active("_couponList"));
+			LocalData.CouponInfo = XMLUtil.Deserialize<CCouponInfo>("<coupon_info><coupon_count>0</coupon_count><coupon_data_list /></coupon_info>");
+			UnityEngine.Object.FindObjectOfType<UIInfo>().RefreshCoupon();
+			Assert.True(Active("_textCouponInfo"));
+			Assert.False(Active("_couponList"));
+		}
+
+		[Fact]
 		public void CouponDetailOpensFromARowAndFromTheReward()
 		{
 			ToInfo(2);

@@ -200,8 +200,8 @@ public class UIInfo : SceneWithMonoBehaviour<UIInfo>
         
         if( LocalData.CouponInfo.Value._couponDataList != null)
         {
-            // Indexes [0] without a count check, so a non-null empty list throws here.
-            if (LocalData.CouponInfo.Value._couponDataList[0]._simpleName == "0")
+            // An empty list, like a first entry named "0", means no coupons.
+            if (LocalData.CouponInfo.Value._couponDataList.Count == 0 || LocalData.CouponInfo.Value._couponDataList[0]._simpleName == "0")
             {
                 _couponList.SetActive(false);
                 _textCouponInfo.gameObject.SetActive(true);     
