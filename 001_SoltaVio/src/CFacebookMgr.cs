@@ -89,11 +89,12 @@ public class CFacebookMgr : MonoBehaviour
 			if (_retryEnableTime < 0)
 				_retryEnableTime = Time.time + UPDATE_PERIOD;
 			
-			// The window end is never reset to -1, so once it has passed, later rounds of three
-			// tries are no longer held back.
+			// Once the window has passed, the count and the window end start over, so a later
+			// round of three tries is held back again.
 			if (Time.time > _retryEnableTime)
 			{
 				_tryCount = 0;
+				_retryEnableTime = -1f;
 			}
 			else
 			{
