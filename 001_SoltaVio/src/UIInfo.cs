@@ -379,7 +379,8 @@ public class UIInfo : SceneWithMonoBehaviour<UIInfo>
     void GetUserGender(IResult result)
     {
         IDictionary<string, object> responseGroup = result.ResultDictionary;
-        // Throws if "gender" is missing from the response, since the indexer has no key check.
+        // No gender (not granted, or the request failed) leaves "@Gender" as it was.
+        if (responseGroup == null || !responseGroup.ContainsKey("gender")) return;
         string  gender = responseGroup["gender"].ToString();
         PlayerPrefs.SetString("@Gender", gender);
     }

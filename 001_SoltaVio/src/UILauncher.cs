@@ -378,6 +378,7 @@ public class UILauncher : SceneWithMonoBehaviour<UILauncher>
     void GetUserGender(IResult result)
     {
         IDictionary<string, object> responseGroup = result.ResultDictionary;
+        if (responseGroup == null || !responseGroup.ContainsKey("gender")) return;
         string gender = responseGroup["gender"].ToString();
         PlayerPrefs.SetString("@Gender", gender);
     }

@@ -273,6 +273,7 @@ public class UINotice : MonoBehaviour
     {
         string gender = string.Empty;
         IDictionary<string, object> dictionary = result.ResultDictionary;
+        if (dictionary == null || !dictionary.ContainsKey("gender")) return;
         gender = dictionary["gender"].ToString();
 
         PlayerPrefs.SetString("@Gender", gender);
