@@ -201,5 +201,6 @@ public class UIAgreementPage : MonoBehaviour {
 		}else {
 			Debug.Log(www.error);
 		}
+		www.Dispose();
 	}
 }

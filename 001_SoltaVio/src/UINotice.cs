@@ -60,6 +60,7 @@ public class UINotice : MonoBehaviour
         {
             Debug.Log(www.error);
         }
+        www.Dispose();
     }
 
     public void OnNotice()

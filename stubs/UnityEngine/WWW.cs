@@ -15,7 +15,7 @@ namespace UnityEngine
 		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 	}
 
-	public class WWW : CustomYieldInstruction
+	public class WWW : CustomYieldInstruction, IDisposable
 	{
 		static readonly HttpClient _client = new HttpClient();
 		internal static int _inFlight;
@@ -60,5 +60,7 @@ namespace UnityEngine
 			get { Texture2D t = new Texture2D(2, 2); t.LoadImage(_bytes); return t; }
 		}
 		public override bool keepWaiting { get { return !_isDone; } }
+		// The engine frees the download's native buffers here; this one holds managed bytes only.
+		public void Dispose() { }
 	}
 }
