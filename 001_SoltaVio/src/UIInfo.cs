@@ -330,6 +330,7 @@ public class UIInfo : SceneWithMonoBehaviour<UIInfo>
     {
         IDictionary<string, object> responseGroup = result.ResultDictionary;
         Debug.Log(result.RawResult);
+        if (responseGroup == null || !responseGroup.ContainsKey("age_range")) return;
         // 1. Namespace required
         Dictionary<string, object> val = responseGroup["age_range"] as Dictionary<string, object>;
 

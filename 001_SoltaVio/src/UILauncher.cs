@@ -333,6 +333,7 @@ public class UILauncher : SceneWithMonoBehaviour<UILauncher>
     {
         IDictionary<string, object> responseGroup = result.ResultDictionary;
 
+        if (responseGroup == null || !responseGroup.ContainsKey("age_range")) return;
         // 1. Namespace required
         Dictionary<string, object> val = responseGroup["age_range"] as Dictionary<string, object>;
 

@@ -222,6 +222,7 @@ public class UINotice : MonoBehaviour
 
         Debug.Log(result.RawResult);
 
+        if (ar == null || !ar.ContainsKey("age_range")) return;
         var data = ar["age_range"] as Dictionary<string, object>;
 
         foreach (KeyValuePair<string, object> vPair in data)
