@@ -32,6 +32,11 @@ namespace UnityEngine
 		public bool isDone { get; internal set; }
 	}
 
+	public class ResourceRequest : AsyncOperation
+	{
+		public Object asset { get; internal set; }
+	}
+
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;

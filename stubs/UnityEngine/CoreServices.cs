@@ -163,7 +163,7 @@ namespace UnityEngine
 
 		public static Object Load(string path) { Object o; return _assets.TryGetValue(path, out o) ? o : null; }
 		public static T Load<T>(string path) where T : Object { return Load(path) as T; }
-		public static AsyncOperation LoadAsync(string path) { return new AsyncOperation { isDone = true }; }
+		public static ResourceRequest LoadAsync(string path) { return new ResourceRequest { isDone = true, asset = Load(path) }; }
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
 
 		/// <summary>Inactive objects and assets too; the array is of the asked type.</summary>

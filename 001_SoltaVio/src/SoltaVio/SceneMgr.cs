@@ -274,10 +274,11 @@ namespace SoltaVio
 						break;
 					}
 
-					// If neither type matched, async stays null here and this line throws.
-					while( !info.async.isDone )
+					// If neither type matched, async stays null and there is nothing to wait on.
+					while( info.async != null && !info.async.isDone )
 						yield return true;
 
+					if( info.async is ResourceRequest ) info.asset = ((ResourceRequest)info.async).asset;
 					info.async = null;
 				}
 				else
@@ -290,7 +291,7 @@ namespace SoltaVio
 						}
 						else if( info.type == AssetLoadInfo.TYPE.RESOURCE )
 						{
-							Resources.Load( info.path );
+							info.asset = Resources.Load( info.path );
 						}
 					}catch( Exception e )
 					{
