@@ -47,6 +47,12 @@ namespace Tests
 			return s;
 		}
 
+		// The editor's row; it must be in before Awake reads it.
+		public void AddConfig(string clipName, string stateName, bool loop)
+		{
+			_config.Add(new Config { clipName = clipName, stateName = stateName, loop = loop });
+		}
+
 		[AnimState(typeof(TestAnimController), "Idle")]
 		public class Idle : TAnimState<TestAnimController> { }
 
@@ -99,6 +105,29 @@ namespace Tests
 			// Anim states are not plain states.
 			c.SetState("Idle");
 			Assert.IsType<TestAnimController.Walk>(c.GetActiveState());
+		}
+
+		[Fact]
+		public void AnEventWhoseNameIsInsideAnothersIsItsOwnAndFiresUnderItsName()
+		{
+			EngineHost.Reset();
+			GameObject go = new GameObject("anim");
+			go.SetActive(false);
+			go.AddComponent<Animation>().AddClip(new AnimationClip { name = "idle_clip", length = 1f, wrapMode = WrapMode.Loop }, "idle_clip");
+			TestAnimController c = go.AddComponent<TestAnimController>();
+			c.AddConfig("idle_clip", "Idle", true);
+			go.SetActive(true);
+
+			var fired = new List<string>();
+			foreach (string name in new[] { "IdleEnd", "Idle" })
+			{
+				AnimEventNotify e = c.Anim("Idle").AddEvent(name);
+				e.AddFloatValue(name == "Idle" ? 0.3f : 0.8f);
+				e.OnAnimEvent = (n, v) => fired.Add(n);
+			}
+			c.Play("Idle");
+			for (int i = 0; i < 10; i++) EngineHost.Frame(0.1f);
+			Assert.Equal(new[] { "Idle", "IdleEnd" }, fired);
 		}
 
 		[Fact]

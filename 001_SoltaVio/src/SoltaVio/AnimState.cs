@@ -172,8 +172,7 @@ namespace SoltaVio
         {
             for ( int i = 0 ; i < _animEvents.Count ; i++ )
             {
-                // Substring match, so "Hit" also finds an event named "HitEnd".
-                if ( _animEvents[ i ].eventName.Contains( eventName ) )
+                if ( _animEvents[ i ].eventName == eventName )
                 {
                     return _animEvents[ i ];
                 }
