@@ -13,6 +13,6 @@ namespace SoltaVio
         }
         public object UserData { get { return _scene != null ? _scene.UserData : null; } }
 
-        public string Name { get { return _scene.Name; } }
+        public string Name { get { return _scene != null ? _scene.Name : null; } }
     }
 }
