@@ -40,6 +40,7 @@ namespace Tests
 	public class TestAnimController : LegacyController
 	{
 		protected override void OnUpdate() { }
+		public float Weight() { return GetLayerWeight(0); }
 		public AnimState Anim(string name)
 		{
 			AnimState s;
@@ -107,8 +108,8 @@ namespace Tests
 			Assert.IsType<TestAnimController.Walk>(c.GetActiveState());
 		}
 
-		[Fact]
-		public void AnEventWhoseNameIsInsideAnothersIsItsOwnAndFiresUnderItsName()
+		// A legacy controller over one looping 1 s clip for its Idle state.
+		static TestAnimController Legacy()
 		{
 			EngineHost.Reset();
 			GameObject go = new GameObject("anim");
@@ -117,7 +118,13 @@ namespace Tests
 			TestAnimController c = go.AddComponent<TestAnimController>();
 			c.AddConfig("idle_clip", "Idle", true);
 			go.SetActive(true);
+			return c;
+		}
 
+		[Fact]
+		public void AnEventWhoseNameIsInsideAnothersIsItsOwnAndFiresUnderItsName()
+		{
+			TestAnimController c = Legacy();
 			var fired = new List<string>();
 			foreach (string name in new[] { "IdleEnd", "Idle" })
 			{
@@ -128,6 +135,19 @@ namespace Tests
 			c.Play("Idle");
 			for (int i = 0; i < 10; i++) EngineHost.Frame(0.1f);
 			Assert.Equal(new[] { "Idle", "IdleEnd" }, fired);
+		}
+
+		[Fact]
+		public void AWeightSetAtOnceDuringABlendStays()
+		{
+			TestAnimController c = Legacy();
+			c.Play("Idle");
+			c.SetAnimLayerWeight(0, 0f, 2f);
+			EngineHost.Frame(0.1f);
+			EngineHost.Frame(0.1f);
+			c.SetAnimLayerWeight(0, 0.25f);
+			for (int i = 0; i < 8; i++) EngineHost.Frame(0.1f);
+			Assert.Equal(0.25f, c.Weight());
 		}
 
 		[Fact]

@@ -112,13 +112,14 @@ namespace SoltaVio
 		protected abstract void FixedUpdate();
 
 		/// <summary>
-		/// A smoother of 0 sets the weight at once; otherwise the weight reaches the target in
+		/// A smoother of 0 ends a running blend and sets the weight at once; otherwise the weight reaches the target in
 		/// about 1/smoother seconds.
 		/// </summary>
 		public void SetAnimLayerWeight(int layer, float targetWeight, float smoother = 0.0f)
 		{
 			if( smoother == 0.0f )
 			{
+				_layerWeightTask[layer].Stop();
 				SetLayerWeight(layer, targetWeight); 
 			}
 			else
