@@ -38,7 +38,9 @@ namespace Tests
 			SceneMgr.ChangeScene("tutorial");
 			GameFixture.Run("frames 6");	// 0.2 s of the indicator's 0.4 s animation
 			Assert.True(GameFixture.Find<Animation>("Progress_bar_01(Clone)").isPlaying);
-			Assert.True(GameFixture.Active("UILauncher"));
+			// The old scene's screen is hidden under the indicator while its scene is still loaded.
+			Assert.Equal("launcher", GameFixture.ActiveSceneName());
+			Assert.False(GameFixture.Active("UILauncher"));
 
 			GameFixture.Run("wait 1");
 			Assert.False(GameFixture.Active("Progress_bar_01(Clone)"));

@@ -134,7 +134,8 @@ namespace SoltaVio
 		public override void SetContext(Scene.IContext context)
 		{
 			_context = context;
-			IScene scene = (IScene)GameObject.FindObjectOfType<T>();
+			target = GameObject.FindObjectOfType<T>();
+			IScene scene = (IScene)target;
 			if (scene != null)
 			{
 				_context.SetScene(this);
