@@ -38,7 +38,7 @@ public class Aim : MonoBehaviour {
             yield return new WaitForSeconds(0.1f);
 
             RaycastHit hit;
-            if (Physics.Raycast(_camTM.position, _camTM.forward, out hit, LayerMask.NameToLayer("Monster")))
+            if (Physics.Raycast(_camTM.position, _camTM.forward, out hit, Mathf.Infinity, 1 << LayerMask.NameToLayer("Monster")))
             {
                 // The highlight and touch prompt show while the ray hits anything on the tested
                 // layers.

@@ -99,7 +99,7 @@ public class EnemyAIController : LegacyController
     {
         if (_enableCheckHit == true)
         {
-            var hits = Physics.RaycastAll(_camTM.position, _camTM.forward, LayerMask.NameToLayer("Monster"));
+            var hits = Physics.RaycastAll(_camTM.position, _camTM.forward, Mathf.Infinity, 1 << LayerMask.NameToLayer("Monster"));
 
             if (hits != null && hits.Length > 0 )
             {
