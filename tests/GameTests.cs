@@ -314,13 +314,25 @@ namespace Tests
 			Assert.Equal("clear", State);
 		}
 
+		static float Yaw(EnemyAIController e) { return Mathf.Atan2(e.transform.position.x, e.transform.position.z) * Mathf.Rad2Deg; }
+
 		[Fact]
 		public void BossShowsHitsLandedAndEvadesWhenAimedAtForASecond()
 		{
 			ToBossFight();
 			EnemyAIController boss = Enemies.Single();
-			R(Look(boss), "wait 1.3");
-			Assert.Equal("evade", boss.GetActiveState().Name);
+			// Each aim makes it dodge 45 degrees sideways for 3 s (looking away so as not to aim again).
+			for (int dodge = 0; dodge < 2; dodge++)
+			{
+				R(Look(boss), "wait 1");
+				for (int i = 0; i < 9 && boss.GetActiveState().Name != "evade"; i++) R("frames 1");
+				Assert.Equal("evade", boss.GetActiveState().Name);
+				float from = Yaw(boss);
+				R("look 0 -90", "wait 2.5");
+				Assert.InRange(Math.Abs(((Yaw(boss) - from) % 360 + 540) % 360 - 180), 42f, 48f);
+				Assert.Equal("evade", boss.GetActiveState().Name);
+				R("wait 0.6");
+			}
 			for (int hits = 1; hits <= 3; hits++)
 			{
 				R(Look(boss), "tap");

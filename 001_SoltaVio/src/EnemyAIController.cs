@@ -286,6 +286,7 @@ public class EnemyAIController : LegacyController
         {
             base.OnBegin();
             _smoothDamp = 1f;
+            _time = 0.0f;
 
             // The dodge target is turned 45 degrees left or right about the vertical axis and
             // keeps the distance _targetDist.
@@ -302,6 +303,9 @@ public class EnemyAIController : LegacyController
                 target = Quaternion.Euler(new Vector3(0, -45, 0)) * dir;
                 _owner._desiredPos = target * _owner._targetDist;
             }
+            // Move.OnUpdate sets the desired position from the target yaw every frame, so the dodge
+            // goes there.
+            _owner._targetYaw = Mathf.Atan2(target.x, target.z) * Mathf.Rad2Deg;
 
 
         }
