@@ -264,6 +264,9 @@ namespace Tests
 			R("click _locationExitBtn");
 			Assert.False(GameFixture.Active("_location"));
 			Assert.True(GameFixture.Active("_option"));
+			Assert.False(Logic.IsInGame());
+			R("click _backBtn");
+			Assert.True(Logic.IsInGame());
 		}
 
 		[Fact]

@@ -72,6 +72,7 @@ public class UIOption : MonoBehaviour
 
     public void OnBackBtn()
     {
+        bool closesOption = _isOnIntroduce == false;
         if (_isOnIntroduce == false)
         {
             _optionAnim.Play("Hide_Option");
@@ -93,8 +94,8 @@ public class UIOption : MonoBehaviour
 
         CSoundEffectMgr.instance.PlayEffectSound(eEffectSound.PAGETURN);
 
-        // When opened from a GameLogic, closing hands control back to the game.
-        if (_gameLogic != null)
+        // When opened from a GameLogic, closing the option panel hands control back to the game.
+        if (_gameLogic != null && closesOption)
             _gameLogic.SetIsInGame(true);
     }
 
