@@ -4,8 +4,7 @@ using UnityEngine.SceneManagement;
 public class CGoogleMgr : MonoBehaviour 
 {
 	/// <summary>
-	/// Prefab; a copy is instantiated, but the sessions are started and stopped on this field
-	/// itself.
+	/// Prefab; a copy is instantiated and kept here, and the sessions run on that copy.
 	/// </summary>
 	public GoogleAnalyticsV4 _googleAnalystics;
 	
@@ -15,8 +14,7 @@ public class CGoogleMgr : MonoBehaviour
 
 	public void Awake () 
 	{
-		// A duplicate destroys its own object but still goes on to instantiate analytics and start
-		// a session.
+		// A duplicate destroys its own object and stops there.
 		if ( _instance == null ) 
 		{
 			//if not, set instance to this
@@ -27,10 +25,11 @@ public class CGoogleMgr : MonoBehaviour
 		{
 			//Then destroy this. This enforces our singleton pattern.
 			Destroy( gameObject ); 
+			return;
 		}
 
 		// Create Google Analytics for tracking 
-		Instantiate (_googleAnalystics);
+		_googleAnalystics = Instantiate (_googleAnalystics);
 		_googleAnalystics.StartSession ();
 	}
 
