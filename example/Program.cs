@@ -1,4 +1,4 @@
-// The library example: runs the parts of the game that no scene uses (issue 8) on input made here,
+// The library example: runs the parts of the game that no scene uses on input made here,
 // doing the host's part (frames, input, trigger messages, OnGUI clicks), and prints what comes back.
 // Each part is a public static method that resets the engine stand-in and returns the lines it printed.
 using System;

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Issue 7: the game scene's jobs through the host (a guest in the game scene, seeded Random), then their rules.
+	// The game scene's jobs through the host (a guest in the game scene, seeded Random), then their rules.
 	public class GameTests
 	{
 		const string StartMark = "CGV로고를 네모안에 위치시켜 주세요.", BossMark = "7층보스를 네모안에 위치시켜 주세요", Touch = "아이콘을 터치해 주세요.";

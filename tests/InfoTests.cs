@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests
 {
-	// The tutorial and info scene jobs (issue 6), played through the host against the coupon server stand-in.
+	// The tutorial and info scene jobs, played through the host against the coupon server stand-in.
 	public class InfoTests
 	{
 		const string Expiry = "2[0-9]{3}년 [0-9]{1,2}월 [0-9]{1,2}일 \\S+ [0-9]{2}시 까지 사용 가능\n";

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Issue 5: the launcher jobs through the host, then the rules they rest on.
+	// The launcher jobs through the host, then the rules they rest on.
 	public class LauncherTests
 	{
 		static string Run(params string[] commands) { return GameFixture.Run(commands); }

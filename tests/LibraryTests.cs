@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-	// One test per job of issue 8, through the library example's own runs, asserting on parts of its lines.
+	// One test per job of the library parts, through the library example's own runs, asserting on parts of its lines.
 	public class LibraryTests
 	{
 		// The index of the first line holding every part (fails when there is none).

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Issue 17: SceneMgr's asset queue, asked through the context a scene is given.
+	// SceneMgr's asset queue, asked through the context a scene is given.
 	public class SceneLoadTests
 	{
 		const string Popup = "UI/Prefab/UIPopup";

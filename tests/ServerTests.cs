@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Issue 4: LocalData's calls over HTTP to the coupon server stand-in, replies arriving on the host's frame loop.
+	// LocalData's calls over HTTP to the coupon server stand-in, replies arriving on the host's frame loop.
 	public class ServerTests
 	{
 		// Calls a LocalData method with a callback and runs frames; true when the callback came.

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Issue 3: the host starts the launcher; SceneMgr changes, pushes and pops scenes.
+	// The host starts the launcher; SceneMgr changes, pushes and pops scenes.
 	public class StartTests
 	{
 		// SceneMgr's stack, top first.

@@ -334,10 +334,8 @@ public class UILauncher : SceneWithMonoBehaviour<UILauncher>
         IDictionary<string, object> responseGroup = result.ResultDictionary;
 
         if (responseGroup == null || !responseGroup.ContainsKey("age_range")) return;
-        // 1. Namespace required
         Dictionary<string, object> val = responseGroup["age_range"] as Dictionary<string, object>;
 
-        // 4. Iterate
         foreach (KeyValuePair<string, object> entry in val)
         {
             Debug.Log(entry.Key + " : " + entry.Value);
