@@ -154,7 +154,7 @@ namespace Tests
 			Assert.Equal("clear", State);
 			Assert.True(GameFixture.Active("_clearGame"));
 			R("wait 3.1");
-			Assert.Equal(1, LocalData.StateClearCount);
+			Assert.Equal(1, LocalData.StageClearCount);
 			Assert.True(GameFixture.Active("_lead7f"));
 			Assert.Equal("WAIT7F", Sound.clip.name);
 
@@ -175,7 +175,7 @@ namespace Tests
 			Assert.Equal(3, boss.Health);
 			KillAll();
 			R("wait 3.5");
-			Assert.Equal(2, LocalData.StateClearCount);
+			Assert.Equal(2, LocalData.StageClearCount);
 			Assert.True(LocalData.SingleCouponInfo.HasValue);
 			Assert.Equal("Reward", State);
 			Assert.True(GameFixture.Active("_btnGet"));

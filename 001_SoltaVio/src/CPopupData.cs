@@ -13,5 +13,5 @@ public struct CPopupData
 	[XmlElement("start_time")]
 	public int			_startTime;				// 지정한 시작 시간(분).
 	[XmlElement("expire_time")]
-	public int			_expire_time;			// 남은 시간(분).
+	public int			_expireTime;			// 남은 시간(분).
 }

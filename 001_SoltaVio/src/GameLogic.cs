@@ -83,7 +83,7 @@ public class GameLogic : Controller
         _camTM = _gameCamera.transform;
         // An even clear count plays the first stage and an odd count plays the boss. For example,
         // a count of 3 gives 1, the boss.
-        _curLevel = LocalData.StateClearCount % 2;
+        _curLevel = LocalData.StageClearCount % 2;
         _isLead7th = false;
 
         if (CGoogleMgr._instance != null)
@@ -116,7 +116,7 @@ public class GameLogic : Controller
     }
     public void Restart()
     {
-        _curLevel = LocalData.StateClearCount % 2;
+        _curLevel = LocalData.StageClearCount % 2;
         _findStartMark._rectangle.gameObject.SetActive(true);
         _findStartMark._textMark.gameObject.SetActive(true);
         this.SetState("FindMarker");
@@ -175,7 +175,7 @@ public class GameLogic : Controller
         // right after showing it.
         if (_curLevel == 1 && _isOption7th)
         {
-            if (LocalData.StateClearCount == 1 && level == 0)
+            if (LocalData.StageClearCount == 1 && level == 0)
             {
                 _optionRegame.SetActive(true);
                 _isOption7th = false;
@@ -188,27 +188,27 @@ public class GameLogic : Controller
 
         if (level == _curLevel)
         {
-            List<GameObject> temp = new List<GameObject>();
+            List<GameObject> picked = new List<GameObject>();
             if (_curLevel == 0)
             {
                 // Works on a copy so _monster is left intact. It needs at least three entries, and
                 // removing each pick keeps the three distinct unless _monster itself holds
                 // duplicates.
-                List<GameObject> tempList = new List<GameObject>(_monster);
-                temp.Add(tempList[UnityEngine.Random.Range(0, tempList.Count)]);
-                tempList.Remove(temp[0]);
-                temp.Add(tempList[UnityEngine.Random.Range(0, tempList.Count)]);
-                tempList.Remove(temp[1]);
-                temp.Add(tempList[UnityEngine.Random.Range(0, tempList.Count)]);
-                tempList.Remove(temp[2]);
-                _level[0]._prefab = temp;
+                List<GameObject> candidates = new List<GameObject>(_monster);
+                picked.Add(candidates[UnityEngine.Random.Range(0, candidates.Count)]);
+                candidates.Remove(picked[0]);
+                picked.Add(candidates[UnityEngine.Random.Range(0, candidates.Count)]);
+                candidates.Remove(picked[1]);
+                picked.Add(candidates[UnityEngine.Random.Range(0, candidates.Count)]);
+                candidates.Remove(picked[2]);
+                _level[0]._prefab = picked;
 
                 // The intro plays only while the start button is hidden. The callback rechecks
                 // _detected because the marker may be lost before the intro ends.
                 if (_findStartMark._btnStart.gameObject.activeSelf == false)
                 {
                     MonoSingleton<CSoundEffectMgr>.instance.PlayEffectSound(eEffectSound.APPEAR);
-                    _startView.Set(temp, () =>
+                    _startView.Set(picked, () =>
                     {
                         if (_detected && _stopDetected == false)
                         {
@@ -397,9 +397,9 @@ public class GameLogic : Controller
             Level level = _owner._level[_owner._curLevel];
             // At step 3 the wait is a fixed 7 seconds and the chance is 100, which beats every
             // roll. So the player always has 7 seconds to tap before failing.
-            float tempTime = _findStep < 3? level.probabilityTime: 7;
+            float waitTime = _findStep < 3? level.probabilityTime: 7;
 
-            if (tempTime <= _curTime)
+            if (waitTime <= _curTime)
             {
                 // The timer resets even when the roll fails, so a miss waits another full
                 // interval.
@@ -566,17 +566,17 @@ public class GameLogic : Controller
             _owner.StartCoroutine(_owner.Wait(3, () =>
                 {
                     _owner._clearGame.SetActive(false);
-                    int level = LocalData.StateClearCount % 2;
+                    int level = LocalData.StageClearCount % 2;
                     LocalData.KillMonster(() =>
                         {
-                            _owner._curLevel = LocalData.StateClearCount % 2;
+                            _owner._curLevel = LocalData.StageClearCount % 2;
 
                             if (_owner._curLevel == 0)
                             {
                                 if (CGoogleMgr._instance != null)
                                 {
                                     CGoogleMgr._instance._googleAnalystics.LogEvent("Game", "Boss", "Clear", 1);
-                                    CGoogleMgr._instance._stage = LocalData.StateClearCount % 2;
+                                    CGoogleMgr._instance._stage = LocalData.StageClearCount % 2;
                                 }
                                 LocalData.GetCoupon(() =>
                                     {
@@ -589,7 +589,7 @@ public class GameLogic : Controller
                                 if (CGoogleMgr._instance != null)
                                 {
                                     CGoogleMgr._instance._googleAnalystics.LogEvent("Game", "4F", "Clear", 1);
-                                    CGoogleMgr._instance._stage = LocalData.StateClearCount % 2;
+                                    CGoogleMgr._instance._stage = LocalData.StageClearCount % 2;
                                 }
                                 NextLevel();
                             }                            

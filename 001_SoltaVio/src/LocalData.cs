@@ -20,8 +20,8 @@ public static class LocalData
 	public static CTermsInfo _termsInfo = new CTermsInfo();
 
 	public static int UserID { get { return _userInfo._userID; } }
-	public static int StateClearCount { get { return _userInfo._stageClearCount; } }
-	public static void StateReset() { _userInfo._stageClearCount = 0; }
+	public static int StageClearCount { get { return _userInfo._stageClearCount; } }
+	public static void StageReset() { _userInfo._stageClearCount = 0; }
 
 	static Dictionary<string, string> _errorCheck = new Dictionary<string, string>();
 

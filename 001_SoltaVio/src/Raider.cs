@@ -53,7 +53,7 @@ public class Raider : MonoBehaviour
 	        }
 	        // Ends on the last live entry, which is the one the arrow points at.
 	        _target = _list[iLoop];
-            if (_isRange == false && RaiderOnOff(_target.Target.transform.position) == true)
+            if (_isRange == false && IsOnScreen(_target.Target.transform.position) == true)
             {
                 _isRange = true;
             }
@@ -78,7 +78,7 @@ public class Raider : MonoBehaviour
 	    }
 	}
 
-    private bool RaiderOnOff(Vector3 position)
+    private bool IsOnScreen(Vector3 position)
     {
         var view = _gameCamera.WorldToScreenPoint(position);
         // A negative z means behind the camera, which also counts as off screen.

@@ -279,8 +279,8 @@ public class UILauncher : SceneWithMonoBehaviour<UILauncher>
     void OnPermission()
     {
 
-        bool permission = PlayerPrefs.GetInt("@Permission", 0) == 0;
-        if (permission)
+        bool needsAgreement = PlayerPrefs.GetInt("@Permission", 0) == 0;
+        if (needsAgreement)
         {
             _agreementPage.SetActive(true);
             Debug.Log(_agreementPage.activeSelf.ToString());
@@ -318,8 +318,8 @@ public class UILauncher : SceneWithMonoBehaviour<UILauncher>
     void Next()
     {
         // If "@tutorial" was never set to non-zero, the tutorial comes first.
-        bool skip = PlayerPrefs.GetInt("@tutorial", 0) == 0;
-        if( skip)
+        bool isFirst = PlayerPrefs.GetInt("@tutorial", 0) == 0;
+        if( isFirst)
         {
             SceneMgr.ChangeScene("tutorial");
         }

@@ -218,12 +218,12 @@ public class UINotice : MonoBehaviour
     {
         string age;
 
-        IDictionary<string, object> ar = result.ResultDictionary;
+        IDictionary<string, object> responseGroup = result.ResultDictionary;
 
         Debug.Log(result.RawResult);
 
-        if (ar == null || !ar.ContainsKey("age_range")) return;
-        var data = ar["age_range"] as Dictionary<string, object>;
+        if (responseGroup == null || !responseGroup.ContainsKey("age_range")) return;
+        var data = responseGroup["age_range"] as Dictionary<string, object>;
 
         foreach (KeyValuePair<string, object> vPair in data)
         {

@@ -24,7 +24,7 @@ public class UIOption : MonoBehaviour
 
     private float _playerVolume;
 
-    private bool _isOnIntroduce;
+    private bool _isOnLocation;
 
     private GameLogic _gameLogic;
 
@@ -72,8 +72,8 @@ public class UIOption : MonoBehaviour
 
     public void OnBackBtn()
     {
-        bool closesOption = _isOnIntroduce == false;
-        if (_isOnIntroduce == false)
+        bool closesOption = _isOnLocation == false;
+        if (_isOnLocation == false)
         {
             _optionAnim.Play("Hide_Option");
 
@@ -88,7 +88,7 @@ public class UIOption : MonoBehaviour
         if (_locationAnim.IsPlaying("Hide_location") == false)
         {
 
-            _isOnIntroduce = false;
+            _isOnLocation = false;
             _location.gameObject.SetActive(false);
         }
 
@@ -109,7 +109,7 @@ public class UIOption : MonoBehaviour
     public void OnLocationBtn()
     {
         // While set, a back press closes only the location page and leaves the option panel up.
-        _isOnIntroduce = true;
+        _isOnLocation = true;
         _location.GetComponent<UILocationPage>().LocationOn();
 
         CSoundEffectMgr.instance.PlayEffectSound(eEffectSound.PAGETURN);

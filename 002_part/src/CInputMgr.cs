@@ -214,7 +214,7 @@ public class CInputMgr : MonoBehaviour
 
 	void PcControlMode()
 	{
-		Vector2 _controlMode = Vector2.zero;
+		Vector2 inputPosition = Vector2.zero;
 		if (_useKeyboard)
 		{
 			int x = 0;
@@ -233,7 +233,7 @@ public class CInputMgr : MonoBehaviour
 			if ( Input.GetKey( "d" ) )
 				x++;
 
-			_controlMode = new Vector2( (float)x, (float)y );
+			inputPosition = new Vector2( (float)x, (float)y );
 
 			if ( Input.GetKey( KeyCode.LeftShift ) )
 			{
@@ -246,14 +246,14 @@ public class CInputMgr : MonoBehaviour
 		}
 		else
 		{
-			_controlMode = new Vector2( Input.GetAxis( _prefix + eInputAxis.Left_X_Axis ), Input.GetAxis( _prefix + eInputAxis.Left_Y_Axis )) ; 
+			inputPosition = new Vector2( Input.GetAxis( _prefix + eInputAxis.Left_X_Axis ), Input.GetAxis( _prefix + eInputAxis.Left_Y_Axis )) ; 
 			_inputRightPosition = new Vector2( Input.GetAxis( _prefix + eInputAxis.Right_X_Axis ), Input.GetAxis( _prefix + eInputAxis.Right_Y_Axis )) ; 
 			_inputDPadPosition = new Vector2( Input.GetAxis( _prefix + eInputAxis.D_X_Axis ), Input.GetAxis( _prefix + eInputAxis.D_Y_Axis )) ; 
 
 			_onLeftTriggerValue = Input.GetAxis(_prefix + eInputAxis.LT);
 			_onRightTriggerValue = Input.GetAxis(_prefix + eInputAxis.RT);
 		}
-		_inputPosition = _controlMode;
+		_inputPosition = inputPosition;
 	}
 
 	public bool SetInputEvent(object target)

@@ -113,14 +113,14 @@ namespace SoltaVio
 		/// </summary>
 		public static void ChangeScene( string sceneName, bool addtive = false, object userData = null)
 		{
-            SceneMgr scene = SceneMgr.Instance;
-            if (scene == null) return;
+            SceneMgr smgr = SceneMgr.Instance;
+            if (smgr == null) return;
 
-            var stack = scene._stack;
-            scene._queue.Clear();
+            var stack = smgr._stack;
+            smgr._queue.Clear();
 
 			Scene newScene = null;
-			if( scene._scenes.TryGetValue( sceneName, out newScene ) )
+			if( smgr._scenes.TryGetValue( sceneName, out newScene ) )
 			{
 				if(stack.Count>0)
 				{
@@ -137,13 +137,13 @@ namespace SoltaVio
 		/// </summary>
 		public static void PushScene( string sceneName, object userData = null)
 		{
-            SceneMgr scene = SceneMgr.Instance;
-			if( scene == null ) return;
+            SceneMgr smgr = SceneMgr.Instance;
+			if( smgr == null ) return;
 
-            var stack = scene._stack;
+            var stack = smgr._stack;
 	
 			Scene newScene = null;
-			if( scene._scenes.TryGetValue( sceneName, out newScene ) )
+			if( smgr._scenes.TryGetValue( sceneName, out newScene ) )
 			{
 				if( newScene != null )
 				{
