@@ -199,7 +199,7 @@ public class CFacebookMgr : MonoBehaviour
 	{
 		if (_showDebug) Debug.Log("[CFacebookMgr::GetPublishPermission]");
 		
-		List<string> newPermissonList = new List<string>();
+		List<string> newPermissionList = new List<string>();
 		
 		if (FB.IsLoggedIn)
         {
@@ -207,7 +207,7 @@ public class CFacebookMgr : MonoBehaviour
 			{
 				if (!HasPublishPermission(permissionList[i]))
 				{
-					newPermissonList.Add(permissionList[i]);
+					newPermissionList.Add(permissionList[i]);
 				}
 			}
         }
@@ -219,7 +219,7 @@ public class CFacebookMgr : MonoBehaviour
 			return;
 		}
 		
-		if (newPermissonList.Count == 0)
+		if (newPermissionList.Count == 0)
 		{
 			if (callback != null)
 		        callback(null);
@@ -227,7 +227,7 @@ public class CFacebookMgr : MonoBehaviour
 			return;
 		}
 		
-		FB.LogInWithPublishPermissions (newPermissonList, (result) => {
+		FB.LogInWithPublishPermissions (newPermissionList, (result) => {
     		if (CheckError(result))
 			{
 				Logout(callback, result);

@@ -21,7 +21,7 @@ public class CSoundEffectMgr : MonoSingleton<CSoundEffectMgr> {
 	/// <summary>
 	/// Filled from the inspector array; on a duplicate name the later entry wins.
 	/// </summary>
-	private Dictionary<eEffectSound, AudioClip> _effecSoundDic = new Dictionary<eEffectSound, AudioClip>();
+	private Dictionary<eEffectSound, AudioClip> _effectSoundDic = new Dictionary<eEffectSound, AudioClip>();
 
 	void Awake()
 	{
@@ -33,18 +33,18 @@ public class CSoundEffectMgr : MonoSingleton<CSoundEffectMgr> {
 			_audioSource.playOnAwake = false;
 		}
 
-		if (_effecSoundDic == null)
-			_effecSoundDic = new Dictionary<eEffectSound, AudioClip> ();
+		if (_effectSoundDic == null)
+			_effectSoundDic = new Dictionary<eEffectSound, AudioClip> ();
 
 		for(int i=0;i<_soundEffectSet.Length;++i)
 		{
-			if (_effecSoundDic.ContainsKey (_soundEffectSet [i]._soundName)) 
+			if (_effectSoundDic.ContainsKey (_soundEffectSet [i]._soundName)) 
 			{
-				_effecSoundDic [_soundEffectSet [i]._soundName] = _soundEffectSet [i]._audioClip;
+				_effectSoundDic [_soundEffectSet [i]._soundName] = _soundEffectSet [i]._audioClip;
 			} 
 			else 
 			{
-				_effecSoundDic.Add (_soundEffectSet [i]._soundName, _soundEffectSet [i]._audioClip);
+				_effectSoundDic.Add (_soundEffectSet [i]._soundName, _soundEffectSet [i]._audioClip);
 			}
 		}
 
@@ -65,7 +65,7 @@ public class CSoundEffectMgr : MonoSingleton<CSoundEffectMgr> {
 	{
 		_audioSource.loop = false;
 		// Throws KeyNotFoundException for an effect with no clip set.
-		_audioSource.clip = _effecSoundDic [effectSound];
+		_audioSource.clip = _effectSoundDic [effectSound];
 
 		// Also stops a pending delayed start, so only the latest request plays.
 		StopEffectSound ();
@@ -75,7 +75,7 @@ public class CSoundEffectMgr : MonoSingleton<CSoundEffectMgr> {
 	public void PlayStopEffectSound(eEffectSound effectSound)
 	{
 		_audioSource.loop = false;
-		_audioSource.clip = _effecSoundDic [effectSound];
+		_audioSource.clip = _effectSoundDic [effectSound];
 
 		StopEffectSound ();
 		StartCoroutine("WaitAudio");
@@ -84,7 +84,7 @@ public class CSoundEffectMgr : MonoSingleton<CSoundEffectMgr> {
 	public void PlayEffectSoundLoop(eEffectSound effectSound)
 	{
 		_audioSource.loop = true;
-		_audioSource.clip = _effecSoundDic [effectSound];
+		_audioSource.clip = _effectSoundDic [effectSound];
 
 		StopEffectSound ();
 		StartCoroutine("WaitAudio");

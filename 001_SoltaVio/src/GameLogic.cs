@@ -407,11 +407,11 @@ public class GameLogic : Controller
                 float probability = _findStep < 3 ? level.probability : 100;
                 if (UnityEngine.Random.Range(1, 100) <= probability)
                 {
-                    NextFindSteb();
+                    NextFindStep();
                 }
             }
         }
-        public void NextFindSteb()
+        public void NextFindStep()
         {
             _findStep++;
             _owner._findMonster.Set(_findStep);

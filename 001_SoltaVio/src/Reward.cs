@@ -20,7 +20,7 @@ public class Reward : MonoBehaviour
 
 
 
-	bool _isComfirm;
+	bool _isConfirm;
 	
 
 	void Awake()
@@ -28,7 +28,7 @@ public class Reward : MonoBehaviour
 		_replayBtn.gameObject.SetActive(false);
 		_confirmBtn.gameObject.SetActive(false);
 		_box.SetActive(false);
-		_isComfirm = false;
+		_isConfirm = false;
 		_confirmStamp.SetActive(false);
 		_catchEffect.gameObject.SetActive(false);
 		_couponEffect.gameObject.SetActive(false);
@@ -44,7 +44,7 @@ public class Reward : MonoBehaviour
 	{
 		_effect.gameObject.SetActive (false);
 		_rayEffect.gameObject.SetActive (false);
-		_isComfirm = true;
+		_isConfirm = true;
 		_confirmBtn.gameObject.SetActive (false);
 		SceneMgr.PushScene ("info", LocalData.SingleCouponInfo);
 		MonoSingleton<CSoundEffectMgr>.instance.PlayEffectSound (eEffectSound.PRAISE);
@@ -52,7 +52,7 @@ public class Reward : MonoBehaviour
 
 	public void Update()
 	{
-		if (!_isComfirm)
+		if (!_isConfirm)
 			return;
 	
 			_quit.SetActive (false);
@@ -63,7 +63,7 @@ public class Reward : MonoBehaviour
 			_effect.Play ();
 			_rayEffect.Play ();
 			_confirmStamp.GetComponent<Animation> ().Play ();
-			_isComfirm = false;
+			_isConfirm = false;
 	}
 
 	public void OnAgainGame()
@@ -71,7 +71,7 @@ public class Reward : MonoBehaviour
 		_confirmStamp.SetActive (false);
 		_replayBtn.gameObject.SetActive (false);
 		_gameLogic.Restart ();
-		_isComfirm = false;
+		_isConfirm = false;
 	}
 
 	public void SetPage(int i)

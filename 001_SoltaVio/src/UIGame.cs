@@ -26,7 +26,7 @@ public class UIGame : SceneWithMonoBehaviour<UIGame>, ITrackableEventHandler
     public GameObject _gpsOffNotification;
     public Text _gpsInfoText;
 
-    List<Coord> _timeSqurePolygon = new List<Coord>();
+    List<Coord> _timeSquarePolygon = new List<Coord>();
 
     public Button _optionBtn;
     public GameObject _option;

@@ -64,8 +64,8 @@ public class UIInfo : SceneWithMonoBehaviour<UIInfo>
         vecPosition.y          = 0;
         _content.localPosition = vecPosition;
 
-        RectTransform rectTransForm = _content.parent.GetComponent<RectTransform>();
-        rectTransForm.anchorMax     = Vector2.one;
+        RectTransform rectTransform = _content.parent.GetComponent<RectTransform>();
+        rectTransform.anchorMax     = Vector2.one;
 
         // The picture and email requests are sent only when a user ID is known, but the buttons
         // still switch to the logged-in state either way.

@@ -9,7 +9,7 @@ namespace SoltaVio
 	/// </summary>
 	public class AnimEventNotify
 	{
-		public delegate void AnimEvent( string evetName , float value );
+		public delegate void AnimEvent( string eventName , float value );
 		public string eventName;
 		public AnimEvent OnAnimEvent;
 

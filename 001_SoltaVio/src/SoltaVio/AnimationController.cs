@@ -133,17 +133,17 @@ namespace SoltaVio
 			}
 		}
 		
-		IEnumerator UpdateAnimLayerWeight(int layer, float fromWeight, float targetWeigth, float smoother)
+		IEnumerator UpdateAnimLayerWeight(int layer, float fromWeight, float targetWeight, float smoother)
 		{
 			float t = 0.0f;
 			while(true)
 			{
 				t += Time.deltaTime * smoother;
-				float weight = Mathf.Lerp(fromWeight, targetWeigth, t);
+				float weight = Mathf.Lerp(fromWeight, targetWeight, t);
 				SetLayerWeight(layer, weight); 
 				
 				// Lerp clamps t at 1, so the loop ends on the exact target value.
-				if(targetWeigth == weight) break;
+				if(targetWeight == weight) break;
 				
 				yield return null;
 			}

@@ -48,17 +48,17 @@ namespace SoltaVio
             var assemblies = AppDomain.CurrentDomain.GetAssemblies();
 
             // Assembly-CSharp 등 필요한 어셈블리를 순회함.
-            foreach (var assemblie in assemblies)
+            foreach (var assembly in assemblies)
             {
                 // Only assemblies whose names start with "Assembly-" are scanned, which is where
                 // Unity's script assemblies are.
-                if (assemblie.FullName.StartsWith("Assembly-") == false)
+                if (assembly.FullName.StartsWith("Assembly-") == false)
                 {
                     continue;
                 }
 
-                // assemblie 내의 모든 타입을 순호
-                Type[] types = assemblie.GetTypes();
+                // assembly 내의 모든 타입을 순호
+                Type[] types = assembly.GetTypes();
 
                 foreach (Type type in types)
                 {
