@@ -134,8 +134,7 @@ public class CSoundEffectMgr : MonoSingleton<CSoundEffectMgr> {
 	public float GetSoundVolume()
 	{
 		// Defaults to full volume, 1.0, when nothing has been saved.
-		float value = PlayerPrefs.GetFloat ("volume", 1.0f);
-		return value;
+		return PlayerPrefs.GetFloat ("volume", 1.0f);
 	}
 
 }

@@ -171,13 +171,10 @@ public class EnemyAIController : LegacyController
 
             Vector3 lookAt = MathExtentions.Sphere2Cart(_owner._targetDist, clampedPitch, _owner._targetYaw);
 
-            Vector3 target = Vector3.zero;
-            _owner._desiredPos = target + lookAt;
-            var velocity = _owner._velocity;
+            _owner._desiredPos = lookAt;
             // The velocity is kept on the owner, so it carries over when Patrol and Evade swap.
             // smoothTime is roughly the seconds taken to reach the target.
-            _owner._desiredPos = Vector3.SmoothDamp(_tm.position, _owner._desiredPos, ref velocity, _smoothDamp);
-            _owner._velocity = velocity;
+            _owner._desiredPos = Vector3.SmoothDamp(_tm.position, _owner._desiredPos, ref _owner._velocity, _smoothDamp);
 
             _tm.position = _owner._desiredPos;
 

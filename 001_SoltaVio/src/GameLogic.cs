@@ -233,9 +233,7 @@ public class GameLogic : Controller
             }
             else if (_isLead7th)
             {
-                List<GameObject> temp2 = new List<GameObject>();
-                temp2.Add(_boss);
-                _level[1]._prefab = temp2;
+                _level[1]._prefab = new List<GameObject> { _boss };
 
                 if (_findStartMark._boss.activeSelf == false)
                 {
@@ -470,7 +468,7 @@ public class GameLogic : Controller
             Level level = _owner._level[_owner._curLevel];
             for (int i = 0; i < level._prefab.Count; i++)
             {
-                var enemy = GameObject.Instantiate(level._prefab[i]) as GameObject;
+                var enemy = GameObject.Instantiate(level._prefab[i]);
                 if (enemy != null)
                 {
                     var aiController = enemy.GetComponent<EnemyAIController>();
@@ -566,7 +564,6 @@ public class GameLogic : Controller
             _owner.StartCoroutine(_owner.Wait(3, () =>
                 {
                     _owner._clearGame.SetActive(false);
-                    int level = LocalData.StageClearCount % 2;
                     LocalData.KillMonster(() =>
                         {
                             _owner._curLevel = LocalData.StageClearCount % 2;

@@ -265,8 +265,7 @@ public static class LocalData
 
 	public static Texture2D GetBarcodeImage(int couponIndex)
 	{
-		CCouponInfoSingle? couponInfo = SingleCouponInfo;
-		if(couponInfo == null || _couponImageInfo._imageDataList == null)
+		if(SingleCouponInfo == null || _couponImageInfo._imageDataList == null)
 		{
 			return null;
 		}

@@ -89,8 +89,7 @@ public class Reward : MonoBehaviour
 				_confirmBtn.gameObject.SetActive(true);
 				_box.gameObject.SetActive(true);
 
-				int type;
-				type = LocalData.SingleCouponInfo.Value._couponData._couponType;
+				int type = LocalData.SingleCouponInfo.Value._couponData._couponType;
 
 				for(int n =0 ; n <_rewardCoupon.Length ; n++)
 				{

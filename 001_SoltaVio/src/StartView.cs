@@ -19,7 +19,7 @@ public class StartView : MonoBehaviour
 
 		for (int i = 0; i < list.Count; ++i)
 		{
-			GameObject obj = (GameObject)UnityEngine.Object.Instantiate(list[i], _origin[i], false);
+			GameObject obj = UnityEngine.Object.Instantiate(list[i], _origin[i], false);
 			obj.SetActive (true);
 			obj.transform.position = Vector3.zero;
 			obj.transform.localPosition = Vector3.zero;

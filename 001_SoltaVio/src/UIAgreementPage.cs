@@ -194,10 +194,7 @@ public class UIAgreementPage : MonoBehaviour {
 		yield return www;
 		UIIndigator.HideIndigator();
 		if (www.error == null) {
-			string sp = "<br />";
-			string temp = www.text;
-			temp = temp.Replace(sp, "\n");
-			_locationText.text = temp;
+			_locationText.text = www.text.Replace("<br />", "\n");
 		}else {
 			Debug.Log(www.error);
 		}

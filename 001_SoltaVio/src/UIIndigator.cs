@@ -20,7 +20,7 @@ public class UIIndigator : MonoBehaviour
 				Debug.LogError ("UIProgressBar => no prefab");
 				return;
 			}
-			_instance = (GameObject.Instantiate (prefab) as GameObject).GetComponent<UIIndigator> ();  
+			_instance = GameObject.Instantiate (prefab).GetComponent<UIIndigator> ();  
 			_instance.gameObject.GetComponent<Animation>().Play();
 			DontDestroyOnLoad (_instance.gameObject);
 		}

@@ -150,7 +150,7 @@ public class UIInfo : SceneWithMonoBehaviour<UIInfo>
         }
 
         Coupon couponInstance       = obj.GetComponent<Coupon>();
-        obj.GetComponent<Coupon>().SetCouponData(LocalData.CouponInfo.Value._couponDataList[index]);
+        couponInstance.SetCouponData(LocalData.CouponInfo.Value._couponDataList[index]);
         // Adds a click listener on every call. If the list view reuses row objects, old listeners
         // stay attached alongside the new one.
         obj.GetComponent<Button>().onClick.AddListener(() => OnBtnCoupon(couponInstance));
@@ -195,8 +195,7 @@ public class UIInfo : SceneWithMonoBehaviour<UIInfo>
     /// </summary>
     public void RefreshCoupon()
     {
-        CCouponInfo? couponInfo = LocalData.CouponInfo;
-        if (couponInfo == null) return;
+        if (LocalData.CouponInfo == null) return;
         
         if( LocalData.CouponInfo.Value._couponDataList != null)
         {

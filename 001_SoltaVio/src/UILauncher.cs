@@ -57,12 +57,12 @@ public class UILauncher : SceneWithMonoBehaviour<UILauncher>
         // area type.
         AndroidJavaClass GPSInit = new AndroidJavaClass("soltavio.com.gpslib.GPSService");
 
-        GPSInit.CallStatic("ClearGPSArea", (int)1);
+        GPSInit.CallStatic("ClearGPSArea", 1);
 
-        GPSInit.CallStatic("SetGPSArea", (int)eAreaType.T_AREA_SUDDEN, (int)0, 37.517822f, 126.90469f);
-        GPSInit.CallStatic("SetGPSArea", (int)eAreaType.T_AREA_SUDDEN, (int)1, 37.517845f, 126.90389f);
-        GPSInit.CallStatic("SetGPSArea", (int)eAreaType.T_AREA_SUDDEN, (int)2, 37.517536f, 126.90196f);
-        GPSInit.CallStatic("SetGPSArea", (int)eAreaType.T_AREA_SUDDEN, (int)3, 37.516094f, 126.90254f);
+        GPSInit.CallStatic("SetGPSArea", (int)eAreaType.T_AREA_SUDDEN, 0, 37.517822f, 126.90469f);
+        GPSInit.CallStatic("SetGPSArea", (int)eAreaType.T_AREA_SUDDEN, 1, 37.517845f, 126.90389f);
+        GPSInit.CallStatic("SetGPSArea", (int)eAreaType.T_AREA_SUDDEN, 2, 37.517536f, 126.90196f);
+        GPSInit.CallStatic("SetGPSArea", (int)eAreaType.T_AREA_SUDDEN, 3, 37.516094f, 126.90254f);
 
         AndroidJavaClass GPSAPI = new AndroidJavaClass("soltavio.com.gpslib.GPSActivity");
         GPSAPI.CallStatic("StartGPSActivity");
@@ -168,7 +168,7 @@ public class UILauncher : SceneWithMonoBehaviour<UILauncher>
     /// </summary>
     public bool OnNoticePopup()
     {
-        string openTime = PlayerPrefs.GetString("Notice" + _noticeIndex);
+        string openTime;
 
         int count = LocalData._popupInfo._popupDataList.Count;
         if(_noticeIndex >= count)

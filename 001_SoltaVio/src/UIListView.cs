@@ -32,7 +32,7 @@ public class UIListView : MonoBehaviour
 		int count = _getItemCount();
 		for (int i = 0; i < count; i++)
 		{
-			GameObject item = (GameObject)Instantiate(_itemPrefab, _content, false);
+			GameObject item = Instantiate(_itemPrefab, _content, false);
 			_items.Add(item);
 			_updateItem(i, item);
 		}

@@ -273,10 +273,9 @@ public class UINotice : MonoBehaviour
 
     private void GetUserGender(IResult result)
     {
-        string gender = string.Empty;
         IDictionary<string, object> dictionary = result.ResultDictionary;
         if (dictionary == null || !dictionary.ContainsKey("gender")) return;
-        gender = dictionary["gender"].ToString();
+        string gender = dictionary["gender"].ToString();
 
         PlayerPrefs.SetString("@Gender", gender);
     }

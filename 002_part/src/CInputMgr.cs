@@ -233,7 +233,7 @@ public class CInputMgr : MonoBehaviour
 			if ( Input.GetKey( "d" ) )
 				x++;
 
-			inputPosition = new Vector2( (float)x, (float)y );
+			inputPosition = new Vector2( x, y );
 
 			if ( Input.GetKey( KeyCode.LeftShift ) )
 			{

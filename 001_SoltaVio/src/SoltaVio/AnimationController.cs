@@ -47,8 +47,7 @@ namespace SoltaVio
 		/// <param name="a">State</param>
 		internal override State AddState(StateAttribute a)
 		{
-			AnimStateAttribute aSA	=  a as AnimStateAttribute;
-			if(aSA != null)//判断是不是AnimStateAttribute
+			if(a is AnimStateAttribute)//判断是不是AnimStateAttribute
 			{
 				// Passes a.stateType where AddAnimState expects the state's class type.
 				return AddAnimState(a.stateType,a.stateName);

@@ -135,8 +135,7 @@ namespace SoltaVio
 		{
 			_context = context;
 			target = GameObject.FindObjectOfType<T>();
-			IScene scene = (IScene)target;
-			if (scene != null)
+			if (target != null)
 			{
 				_context.SetScene(this);
 			}
@@ -192,7 +191,7 @@ namespace SoltaVio
 
 		public override void LoadComplete()
 		{
-			if (target != null && target is MonoBehaviour)
+			if (target != null)
 			{
 				target.gameObject.SetActive(true);
 			}
