@@ -52,7 +52,7 @@ public class EnemyAIController : LegacyController
 
         // Spawns on a level circle of radius _targetDist around the origin, e.g. r = PI/2 gives
         // (6, 0, 0).
-        float r = Random.Range(0, Mathf.PI*2);
+        float r = Random.Range(0, MathExtentions.TWO_PI);
         Vector3 dir = new Vector3(Mathf.Sin(r), 0, Mathf.Cos(r));
         Vector3 pos = dir * _targetDist;
         _tm.position = pos;
@@ -348,7 +348,7 @@ public class EnemyAIController : LegacyController
             // destroy delay. The offset per frame is at most 0.1.
             if (_time <= 1.0f)
             {
-                Vector3 drop = new Vector3(0, Mathf.Sin(Mathf.PI * 2 * _time) * 0.1f, 0);
+                Vector3 drop = new Vector3(0, Mathf.Sin(MathExtentions.TWO_PI * _time) * 0.1f, 0);
                 _owner.transform.position += drop;
             }
         }
