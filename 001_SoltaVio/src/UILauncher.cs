@@ -334,24 +334,24 @@ public class UILauncher : SceneWithMonoBehaviour<UILauncher>
         IDictionary<string, object> responseGroup = result.ResultDictionary;
 
         if (responseGroup == null || !responseGroup.ContainsKey("age_range")) return;
-        Dictionary<string, object> val = responseGroup["age_range"] as Dictionary<string, object>;
+        Dictionary<string, object> ageRange = responseGroup["age_range"] as Dictionary<string, object>;
 
-        foreach (KeyValuePair<string, object> entry in val)
+        foreach (KeyValuePair<string, object> entry in ageRange)
         {
             Debug.Log(entry.Key + " : " + entry.Value);
         }
 
         string max = string.Empty;
         string min = string.Empty;
-        if (val.ContainsKey("max"))
+        if (ageRange.ContainsKey("max"))
         {
-            max = Facebook.Unity.Utilities.ToStringNullOk(val["max"]);
+            max = Facebook.Unity.Utilities.ToStringNullOk(ageRange["max"]);
            
         }
 
-        if (val.ContainsKey("min"))
+        if (ageRange.ContainsKey("min"))
         {
-            min = Facebook.Unity.Utilities.ToStringNullOk(val["min"]);
+            min = Facebook.Unity.Utilities.ToStringNullOk(ageRange["min"]);
         }
 
         string age;

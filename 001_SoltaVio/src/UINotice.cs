@@ -223,9 +223,9 @@ public class UINotice : MonoBehaviour
         Debug.Log(result.RawResult);
 
         if (responseGroup == null || !responseGroup.ContainsKey("age_range")) return;
-        var data = responseGroup["age_range"] as Dictionary<string, object>;
+        var ageRange = responseGroup["age_range"] as Dictionary<string, object>;
 
-        foreach (KeyValuePair<string, object> vPair in data)
+        foreach (KeyValuePair<string, object> vPair in ageRange)
         {
             Debug.Log(vPair.Key + " : " + vPair.Value);
         }
@@ -235,14 +235,14 @@ public class UINotice : MonoBehaviour
         string max = string.Empty;
         string min = string.Empty;
 
-        if (data.ContainsKey("max"))
+        if (ageRange.ContainsKey("max"))
         {
-            max = Facebook.Unity.Utilities.ToStringNullOk(data["max"]);
+            max = Facebook.Unity.Utilities.ToStringNullOk(ageRange["max"]);
         }
 
-        if (data.ContainsKey("min"))
+        if (ageRange.ContainsKey("min"))
         {
-            min = Facebook.Unity.Utilities.ToStringNullOk(data["min"]);
+            min = Facebook.Unity.Utilities.ToStringNullOk(ageRange["min"]);
         }
 
         Debug.Log("Max : " + max);
