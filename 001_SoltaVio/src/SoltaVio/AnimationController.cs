@@ -27,9 +27,9 @@ namespace SoltaVio
 		/// Makes one active-state slot and one blend task per layer; it must run before any layer
 		/// lookup.
 		/// </summary>
-		protected void Prepare(int layer)
+		protected void Prepare(int layerCount)
 		{
-			_layerCount = layer;
+			_layerCount = layerCount;
 			_activeAnimState.Clear();
 			_layerWeightTask.Clear();
 			_animHash = new int[_layerCount];

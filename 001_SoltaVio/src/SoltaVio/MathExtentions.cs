@@ -16,7 +16,7 @@ namespace SoltaVio
         {
             Vector3 v = Vector3.zero;
             float pitch = p.pitch * Mathf.Deg2Rad;
-            float yaw = p.yaw * Mathf.Deg2Rad; ;
+            float yaw = p.yaw * Mathf.Deg2Rad;
             v.x = p.dist * Mathf.Sin(yaw) * Mathf.Sin(pitch + HALF_PI);
             v.y = p.dist * Mathf.Cos(pitch + HALF_PI);
             v.z = p.dist * Mathf.Cos(yaw) * Mathf.Sin(pitch + HALF_PI);
@@ -29,11 +29,11 @@ namespace SoltaVio
         public static Vector3 Sphere2Cart(float dist, float pitch, float yaw)
         {
             Vector3 v = Vector3.zero;
-            float r = yaw * Mathf.Deg2Rad;
-            float i = pitch * Mathf.Deg2Rad;
-            v.x = dist * Mathf.Sin(r) * Mathf.Sin(i + HALF_PI);
-            v.y = dist * Mathf.Cos(i + HALF_PI);
-            v.z = dist * Mathf.Cos(r) * Mathf.Sin(i + HALF_PI);
+            float yawRad = yaw * Mathf.Deg2Rad;
+            float pitchRad = pitch * Mathf.Deg2Rad;
+            v.x = dist * Mathf.Sin(yawRad) * Mathf.Sin(pitchRad + HALF_PI);
+            v.y = dist * Mathf.Cos(pitchRad + HALF_PI);
+            v.z = dist * Mathf.Cos(yawRad) * Mathf.Sin(pitchRad + HALF_PI);
             return v;
         }
     }
